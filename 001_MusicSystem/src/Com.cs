@@ -1,0 +1,40 @@
+namespace MusicSystem
+{
+  public static class Com
+  {
+    public const int
+      PLAYER_PLAY_FILE = 1,
+      PLAYER_SELECT_FILE = 2,
+      PLAYER_PREVIOUS_FILE = 3,
+      PLAYER_NEXT_FILE = 4,
+      PLAYER_LIKE_FILE = 5,
+      PLAYER_DISLIKE_FILE = 6,
+      FILES_SELECT_DIR = 7,
+      FOLDERS_VISIBLE = 8,
+      CLOSE_APP = 9,
+      SHOW_PHOTO = 10,
+      CLEAR_PHOTO = 11,
+      SHOW_FILE_PHOTO = 12,
+      FILES_ADD_FILE = 13,
+      YAM_SET_LIKE = 14,
+      YAM_SET_DISLIKE = 15,
+      FILES_CLEAR_LIST = 16,
+      APP_MODULES = 17,
+      SHOW_FOLDERS_OPT = 18,
+      HAS_UPDATE = 19,
+      FILES_NEXT_FILE = 20,
+      YAM_NEXT_PLAY = 21,
+      FILES_CLEAR = 22,
+      FILES_PREVIOUS_FILE = 23,
+      FOLDERS_RANDOM_FILES = 24,
+      FILES_SHOW_FILES = 25,
+      FOLDERS_RANDOM_FILES_NEXT = 26,
+      FILES_SELECT_FILE = 27,
+      FILES_ENABLE_FILE = 28,
+      SHOW_INFO_PHOTO = 29,
+      YAM_UPDATE_PHOTO = 30,
+      YAM_UPDATE_INFO = 31,
+      FILES_ENABLE_ALL = 32,
+      FILES_GET_ALL = 33;
+  }
+}

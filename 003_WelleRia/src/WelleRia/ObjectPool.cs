@@ -1,0 +1,66 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace WelleRia
+{
+    public class ObjectPool<T> where T : PoolObject, new()
+    {
+        private T[] pool = System.Array.Empty<T>();
+        private object poolLocker = new object();
+
+
+        public T GetObject(T obj)
+        {
+            try
+            {
+                for (int i = 0, sz = pool.Length; i < sz; i++)
+                {
+                    T ss = null;
+                    Interlocked.Exchange(ref ss, pool[i]);
+
+                    if (Interlocked.CompareExchange(ref ss.Use, 1, 0) == 0)
+                    {
+                        T t = ss;
+                        t.Init();
+                        return t;
+                    }
+                }
+
+                lock (poolLocker)
+                {
+                    T[] arr = new T[pool.Length + 1];
+                    System.Array.Copy(pool, arr, pool.Length);
+                    T t = new T();
+                    t.Init();
+                    arr[arr.Length - 1] = t;
+                    Interlocked.Exchange(ref pool, arr);
+                    return t;
+                }
+            }
+            catch (System.Exception ex)
+            {
+                Error.AddError(ex);
+                return null;
+            }
+
+        }
+
+
+    }
+
+    public class PoolObject
+    {
+        public int Use;
+
+        public virtual void FreePrepare() { }
+
+        public async void Free()
+        {
+            Interlocked.Exchange(ref Use, 2);
+            FreePrepare();
+            await Task.Delay(100); // ждем для завершения всех потоков работающих с объектом
+            Interlocked.Exchange(ref Use, 0);
+        }
+        public virtual void Init() { }
+    }
+}

@@ -31,6 +31,7 @@ namespace WelleRia
                     T[] arr = new T[pool.Length + 1];
                     System.Array.Copy(pool, arr, pool.Length);
                     T t = new T();
+                    t.Use = 1;
                     t.Init();
                     arr[arr.Length - 1] = t;
                     Interlocked.Exchange(ref pool, arr);

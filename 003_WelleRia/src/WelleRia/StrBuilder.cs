@@ -25,7 +25,7 @@ namespace WelleRia
 			{
 				list.Add(Environment.NewLine);
 			}
-			else if (s.Length > 1 && s[s.Length - 2] == Environment.NewLine[0] && s[s.Length - 1] == Environment.NewLine[1])
+			else if (s.EndsWith(Environment.NewLine, StringComparison.Ordinal))
 				list.Add(s);
 			else list.Add(s + Environment.NewLine);
 		}

@@ -80,13 +80,13 @@ namespace UI
         }
 
         /// <summary>
-        /// Splits on both newline characters and drops the empty pieces, so blank lines vanish as
+        /// Splits on the newline characters and drops the empty pieces, so blank lines vanish as
         /// well.
         /// </summary>
         public string[] GetLines()
         {
             string str = buffer.ToString();
-            string[] lines = str.Split(new char[] { Environment.NewLine[0], Environment.NewLine[1] }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = str.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             return lines;
         }
 

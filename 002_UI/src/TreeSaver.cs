@@ -160,10 +160,10 @@ namespace UI
                             else if (Value[0] == '@')
                             {
                                 string val = Value.Substring(1);
-                                Value = Utils.String1310Decode(val);
+                                Value = SkinReadItem.String1310Decode(val);
                             }
                             else
-                                Value = Utils.String1310Decode(Value);
+                                Value = SkinReadItem.String1310Decode(Value);
                         }
                     }
                     else
@@ -208,7 +208,7 @@ namespace UI
                         Value = "#" + Convert.ToBase64String(Utils.Compress(Encoding.UTF8.GetBytes(Value), 1));
                     }
                     else
-                        Value = WelleRia.Utils.String1310Encode(Value);
+                        Value = SkinStringWriter.String1310Encode(Value);
 
                     Data += VALUE + Value;
                 }
@@ -355,14 +355,14 @@ namespace UI
         }
 
         /// <summary>
-        /// The item count at the start is not used to stop reading, and it is read as the first
-        /// record's length prefix.
+        /// The item count at the start is skipped; reading stops at the end of the data.
         /// </summary>
         public TreeLoader(byte[] b)
         {
             byte[] data = WelleRia.Utils.Decompress(b);
             ms = new MemoryStream(data);
             br = new BinaryReader(ms);
+            br.ReadInt32();
             useBin = true;
         }
 

@@ -56,6 +56,8 @@ namespace UI
             get
             {
                 CreateParams cp = base.CreateParams;
+                // Windows takes a null caption as none; Mono's X11 driver needs a string.
+                if (cp.Caption == null) cp.Caption = "";
                 // Composited drawing is skipped in the designer.
                 if (!this.DesignMode)
                 cp.ExStyle |= 0x02000000; //WS_EX_COMPOSITED

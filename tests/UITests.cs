@@ -133,10 +133,10 @@ public class UITests
 
         for (int i = 0; i < 30; i++) tree.SelectNextNode();
         Assert.Equal("n19", tree.SelectedNode.NodeName);
-        Assert.Equal(100 - (20 * 20 + 10), tree.ScrollDelta);
+        Assert.Equal(100 - (20 * 20 + 4), tree.ScrollDelta);
 
         Win32.SendMessage(tree.Handle, 0x020A, (IntPtr)(120 << 16), point(50, 50));
-        Assert.Equal(100 - (20 * 20 + 10) + 20, tree.ScrollDelta);
+        Assert.Equal(100 - (20 * 20 + 4) + 20, tree.ScrollDelta);
         for (int i = 0; i < 30; i++) Win32.SendMessage(tree.Handle, 0x020A, (IntPtr)(120 << 16), point(50, 50));
         Assert.Equal(0, tree.ScrollDelta);
 
@@ -583,6 +583,49 @@ public class UITests
         finally
         {
             form.Dispose();
+        }
+    }
+
+    [Fact]
+    public void MagnetForm_SnapsToTheNearEdgesOfVisibleForms()
+    {
+        var forms = new System.Collections.Generic.List<UIBaseForm>();
+        var fixedForm = new UIBaseForm { StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(100, 100, 200, 100) };
+        var moving = new UIBaseForm { StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(500, 500, 150, 80) };
+        Action<Form, int, int> move = (f, x, y) =>
+        {
+            f.Location = new Point(x, y);
+            for (int i = 0; i < 5; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+        };
+        forms.Add(fixedForm);
+        forms.Add(moving);
+        try
+        {
+            fixedForm.Show();
+            moving.Show();
+            fixedForm.Bounds = new Rectangle(100, 100, 200, 100);
+            moving.Bounds = new Rectangle(500, 500, 150, 80);
+
+            move(moving, 307, 104);
+            Assert.Equal(new Point(307, 104), moving.Location);
+
+            moving.FormList = forms;
+            moving.IsMagnetForm = true;
+            move(moving, 306, 104);
+            Assert.Equal(new Point(300, 100), moving.Location);
+            move(moving, 96, 207);
+            Assert.Equal(new Point(100, 200), moving.Location);
+            move(moving, 400, 400);
+            Assert.Equal(new Point(400, 400), moving.Location);
+
+            fixedForm.Hide();
+            move(moving, 306, 104);
+            Assert.Equal(new Point(306, 104), moving.Location);
+        }
+        finally
+        {
+            fixedForm.Dispose();
+            moving.Dispose();
         }
     }
 

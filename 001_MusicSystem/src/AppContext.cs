@@ -230,6 +230,7 @@ namespace MusicSystem
 
     internal void loadModule(FileItem file)
     {
+      SetOptionsKey(file.Name, 1);
       var name = file.Name.Substring(0, file.Name.IndexOf("Module"));
       foreach (UIBaseForm m in moduleList)
       {
@@ -239,7 +240,6 @@ namespace MusicSystem
           return;
         }
       }
-      SetOptionsKey(file.Name, 1);
       var frm = loadFileModule(file.FileName);
       frm?.ShowModule();
     }

@@ -57,7 +57,7 @@ namespace MusicSystem
           if (showProgress)
             client.DownloadProgressChanged += wc_DownloadProgressChanged;
 
-          await client.DownloadFileTaskAsync(new Uri("http://downloads.example/App/" + file), Utils.GetCurrAppDir() + saveFile);
+          await client.DownloadFileTaskAsync(new Uri(Properties.Settings.Default.UpdateUrl + file), Utils.GetCurrAppDir() + saveFile);
           while (client.IsBusy);
         }
       }

@@ -18,4 +18,11 @@ namespace UI
     public interface ITreeNode
     {
     }
+
+    /// <summary>
+    /// Marks the UIBaseForm class of a module DLL that the program loads.
+    /// </summary>
+    public interface IFormModule
+    {
+    }
 }

@@ -73,12 +73,12 @@ namespace UI
             }
             switch (m.Msg)
             {
-                // 0x0014 is WM_ERASEBKGND. The other two are WM_NCCALCSIZE and WM_NCPAINT.
-                // Returning 1 without calling base suppresses each. Outside design mode this also
-                // drops any non-client border.
+                // 0x0014 is WM_ERASEBKGND and 0x0083 WM_NCCALCSIZE. Returning 1 without calling
+                // base suppresses each. Outside design mode this also drops any non-client border,
+                // so WM_NCPAINT has nothing to paint; it goes on to base, without which Mono never
+                // repaints an uncovered control.
                 case 0x0014://消除背景，防止背景重绘
                 case 0x0083:
-                case 0x0085://消除非客户区重绘
                     m.Result = (IntPtr)0x01;
                     return;
             }

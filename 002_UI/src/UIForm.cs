@@ -541,14 +541,14 @@ namespace UI{
         {
             switch(m.Msg)
             {
-                // WM_GETTEXT, WM_GETTEXTLENGTH, WM_ERASEBKGND, WM_NCCALCSIZE and WM_NCPAINT are
-                // answered without default handling, so no system frame or caption is calculated
-                // or painted.
+                // WM_GETTEXT, WM_GETTEXTLENGTH, WM_ERASEBKGND and WM_NCCALCSIZE are answered
+                // without default handling, so no system frame or caption is calculated. The client
+                // then covers the whole window, so WM_NCPAINT has no frame to paint; it goes on to
+                // the default handling, without which Mono never repaints an uncovered window.
                 case 0x0D:
                 case 0x0E:
                 case 0x14:
                 case 0x83:
-                case 0x85:
                     m.Result = new IntPtr(1);
                     return;
                 case 0x0112:  //WM_SYSCOMMAND

@@ -138,14 +138,10 @@ namespace UI
 				switch (m.Msg)
 				{
 					// Reporting 1 tells Windows the background is already erased; a non-client
-					// size of 1 leaves the whole window as client area, with no frame.
+					// size of 1 leaves the whole window as client area, with no frame, so
+					// WM_NCPAINT goes on to base: Mono repaints an uncovered panel only after it.
 					case 0x0014: //WM_ERASEBKGND:
 					case 0x0083: //WM_NCCALCSIZE
-						m.Result = (System.IntPtr)1;
-						return;
-					// Non-client painting is suppressed, since the panel draws its own border in
-					// OnPaint.
-					case 0x0085: //WM_NCPAINT
 						m.Result = (System.IntPtr)1;
 						return;
 

@@ -152,7 +152,10 @@ namespace UI
             Invalidate();
         }
 
-        int contentHeight { get { return drawList.Count * RowHeight + 10; } }
+        /// <summary>
+        /// 5 px above the first row; the last pixel line of each row is the gap to the next.
+        /// </summary>
+        int contentHeight { get { return drawList.Count * RowHeight + 4; } }
 
         void checkScroll()
         {
@@ -204,7 +207,7 @@ namespace UI
             // Scrolls just enough for the row to stand inside the control.
             int top = ScrollDelta + row * RowHeight + 5;
             if (top < 0) ScrollDelta -= top;
-            else if (top + RowHeight > Height) ScrollDelta -= top + RowHeight + 5 - Height;
+            else if (top + RowHeight - 1 > Height) ScrollDelta -= top + RowHeight - 1 - Height;
             checkScroll();
             Invalidate();
         }

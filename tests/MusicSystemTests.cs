@@ -81,7 +81,7 @@ public class MusicSystemTests : IDisposable
     {
         if (app != null)
         {
-            privateField<NotifyIcon>(app, "trayIcon").Dispose();
+            privateField<NotifyIcon>(app, "trayIcon").Visible = false;
             foreach (var m in app.moduleList) m.Dispose();
             foreach (var f in Application.OpenForms.Cast<Form>().ToArray())
                 if (f is ModulesForm || f is OptionsForm) f.Dispose();

@@ -630,6 +630,30 @@ public class UITests
     }
 
     [Fact]
+    public void Form_RepaintsWhenAWindowOverItCloses()
+    {
+        var below = new UIBaseForm();
+        var over = new UIBaseForm();
+        int paints = 0;
+        below.OnRepaint = () => paints++;
+        Action pump = () => { for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } };
+        try
+        {
+            below.Show();
+            over.Show();
+            pump();
+            paints = 0;
+            over.Close();
+            pump();
+            Assert.True(paints > 0);
+        }
+        finally
+        {
+            below.Dispose();
+        }
+    }
+
+    [Fact]
     public void Drawing_HelpersScaleColoursAndRegions()
     {
         Assert.Equal(new Rectangle(11, 21, 32, 42), UIConst.Add(new Rectangle(10, 20, 30, 40), 1));

@@ -29,6 +29,18 @@ public class UITests
         Win32.SendMessage(c.Handle, 0x0202, IntPtr.Zero, point(x, y));
     }
 
+    /// <summary>
+    /// Lets the windows of the test thread handle what the X server sent them.
+    /// </summary>
+    static void pumpMessages()
+    {
+        for (int i = 0; i < 10; i++)
+        {
+            Application.DoEvents();
+            System.Threading.Thread.Sleep(20);
+        }
+    }
+
     static bool key(Control c, Keys k)
     {
         var m = Message.Create(c.Handle, 0x0100, (IntPtr)k, IntPtr.Zero);
@@ -595,7 +607,7 @@ public class UITests
         Action<Form, int, int> move = (f, x, y) =>
         {
             f.Location = new Point(x, y);
-            for (int i = 0; i < 5; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            pumpMessages();
         };
         forms.Add(fixedForm);
         forms.Add(moving);
@@ -636,15 +648,14 @@ public class UITests
         var over = new UIBaseForm();
         int paints = 0;
         below.OnRepaint = () => paints++;
-        Action pump = () => { for (int i = 0; i < 10; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } };
         try
         {
             below.Show();
             over.Show();
-            pump();
+            pumpMessages();
             paints = 0;
             over.Close();
-            pump();
+            pumpMessages();
             Assert.True(paints > 0);
         }
         finally

@@ -69,7 +69,7 @@ namespace UI
         public bool UseBorder = true;
         private Color borderColor = UIConst.HLColor;
         private float borderWidth = 1.7f;
-        private Pen penBorder = new Pen(UIConst.HLColor, 1.7f);
+        private Pen penBorder;
         private SolidBrush bgBrush;
 
         [Browsable(true)]
@@ -124,6 +124,7 @@ namespace UI
 
         public UITree()
         {
+            penBorder = new Pen(borderColor, borderWidth);
             Node.SetTree(this);
         }
 
@@ -157,6 +158,11 @@ namespace UI
         /// </summary>
         int contentHeight { get { return drawList.Count * RowHeight + 4; } }
 
+        /// <summary>
+        /// Top of a shown row, as UITreeNode.DrawNode places it.
+        /// </summary>
+        int rowTop(int row) { return ScrollDelta + row * RowHeight + 5; }
+
         void checkScroll()
         {
             int min = HasScroll ? Height - contentHeight : 0;
@@ -182,7 +188,7 @@ namespace UI
 
         public UITreeNode GetNodeAt(int x, int y)
         {
-            int dy = y - ScrollDelta - 5;
+            int dy = y - rowTop(0);
             if (dy < 0 || x < 0 || x > Width) return null;
             int row = dy / RowHeight;
             return row < drawList.Count ? drawList[row] : null;
@@ -205,7 +211,7 @@ namespace UI
         {
             SelectedNode = drawList[row];
             // Scrolls just enough for the row to stand inside the control.
-            int top = ScrollDelta + row * RowHeight + 5;
+            int top = rowTop(row);
             if (top < 0) ScrollDelta -= top;
             else if (top + RowHeight - 1 > Height) ScrollDelta -= top + RowHeight - 1 - Height;
             checkScroll();
@@ -295,7 +301,7 @@ namespace UI
 
             for (int i = 0; i < drawList.Count; i++)
             {
-                int y = ScrollDelta + i * RowHeight + 5;
+                int y = rowTop(i);
                 if (y + RowHeight >= 0 && y <= Height) drawList[i].DrawNode(g, this);
             }
 

@@ -177,6 +177,14 @@ public class MusicSystemTests : IDisposable
         UITests.click(tree, 8, 50);
         Assert.Equal(1, AppContext.GetOptionsKey("FilesModule"));
         Assert.True(module("Files").Visible);
+
+        // A module window the user closes is only hidden; checking its module shows it again.
+        var files = module("Files");
+        files.Close();
+        Assert.False(files.Visible);
+        UITests.click(tree, 8, 50);
+        UITests.click(tree, 8, 50);
+        Assert.True(files.Visible);
         Assert.Equal(3, app.moduleList.Count);
 
         trayMenu[0].PerformClick();

@@ -68,6 +68,20 @@ public class WelleRiaTests
             Assert.Null(r.ReadBytes2());
             Assert.Equal(data.Length, r.Position);
         }
+
+        // A part of an array, a reader starting at an offset, and a file written on Dispose.
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bin");
+        using (var w = new GBufferWriter(file))
+        {
+            w.Write(new byte[] { 1, 2, 3, 4, 5 }, 2); w.Write(777);
+        }
+        using (var r = new GBufferReader(file))
+        {
+            Assert.Equal(new byte[] { 1, 2 }, r.ReadBytes()); Assert.Equal(777, r.ReadInt32());
+        }
+        File.Delete(file);
+        using (var r = new GBufferReader(new byte[] { 0xAA, 0xBB, 0xCC, 0xDD, 42, 0, 0, 0 }, 4))
+            Assert.Equal(42, r.ReadInt32());
     }
 
     static TreeItem sampleTree()

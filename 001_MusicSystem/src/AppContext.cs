@@ -363,6 +363,8 @@ namespace MusicSystem
     private void onCloseApp()
     {
       trayIcon.Visible = false;
+      popupMenu.Dispose();
+      GC.SuppressFinalize(this);
       Application.Exit();
     }
   }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 
 namespace UI
 {
@@ -53,6 +54,17 @@ namespace UI
         public void HideModule()
         {
             Hide();
+        }
+
+        /// <summary>
+        /// The program keeps a module's window for its whole run: a user's close only hides it.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            if (e.CloseReason != CloseReason.UserClosing) return;
+            e.Cancel = true;
+            HideModule();
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace WelleRia
 		public GBufferReader(byte[] buf, int pos = 0)
 		{
 
-			ms = new MemoryStream(buf);
+			ms = new MemoryStream(buf, pos, buf.Length - pos);
 			br = new BinaryReader(ms);
 
 		}

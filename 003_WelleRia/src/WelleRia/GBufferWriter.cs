@@ -31,6 +31,8 @@ namespace WelleRia
 		{
 			objSet.Clear();
 			objSet = null;
+			if (fileName != "")
+				File.WriteAllBytes(fileName, ms.ToArray());
 			bw.Dispose();
 			ms.Dispose();
 
@@ -124,7 +126,7 @@ namespace WelleRia
 		public void Write(byte[] n, int sz)
 		{
 			bw.Write((Int32)(sz));
-			bw.Write(n);
+			bw.Write(n, 0, sz);
 		}
 
 		public void Write(string s)

@@ -61,7 +61,7 @@ public class WelleRiaTests
             Assert.Equal(date, r.ReadDateTime());
             Assert.Equal(new byte[] { 9, 8 }, r.ReadBytes());
             Assert.Null(r.ReadBytes());
-            Assert.Null(r.ReadBytes());
+            Assert.Empty(r.ReadBytes());
             Assert.Equal("", r.ReadString()); Assert.Equal("text", r.ReadString());
             Assert.True(r.ReadBoolean()); Assert.Equal(200, r.ReadByte());
             Assert.Equal(grid, r.ReadBytes2());
@@ -82,6 +82,15 @@ public class WelleRiaTests
         File.Delete(file);
         using (var r = new GBufferReader(new byte[] { 0xAA, 0xBB, 0xCC, 0xDD, 42, 0, 0, 0 }, 4))
             Assert.Equal(42, r.ReadInt32());
+
+        // A size is where the buffer starts: it holds what was written, and more fits.
+        using (var w = new GBufferWriter(8))
+        {
+            w.Write(5);
+            Assert.Equal(4, w.ToArray().Length);
+            w.Write(1L); w.Write(2L);
+            Assert.Equal(20, w.ToArray().Length);
+        }
     }
 
     static TreeItem sampleTree()
@@ -162,9 +171,36 @@ public class WelleRiaTests
         Assert.Equal("00000000000000FF", 255L.AsString());
         Assert.Equal(255L.AsString(), 255L.HexString());
         Assert.Equal(0x7FFF_FFFF_FFFF_FFFAL, Uin.FromString("7FFFFFFFFFFFFFFA"));
+        Assert.Equal(0x255L, Uin.FromString(0x255L.AsString()));
+        Assert.Equal(0xABCL, Uin.FromString("0000000000000abc"));
         Assert.Equal(255L, Uin.FromString("255"));
         Assert.Equal(0L, Uin.FromString("zz"));
         Assert.Equal(0L, Uin.FromString(null));
+
+        // NewUin counts up to 0xFFFE: NewPropID then starts its 13-bit count again and leaves
+        // the milliseconds alone.
+        while ((Uin.NewUin & 0xFFFF) < 0xE000) { }
+        long before = msOfYear();
+        long id = Uin.NewPropID(0);
+        Assert.Equal(0, (id >> 15) & 0x1FFF);
+        Assert.InRange(id >> 28, before, msOfYear());
+
+        // Threads at once get different ids.
+        var ids = new System.Collections.Concurrent.ConcurrentBag<long>();
+        var threads = new Thread[4];
+        for (int t = 0; t < threads.Length; t++)
+        {
+            threads[t] = new Thread(() => { for (int i = 0; i < 20000; i++) ids.Add(Uin.NewPropID(1)); });
+            threads[t].Start();
+        }
+        foreach (var t in threads) t.Join();
+        Assert.Equal(ids.Count, new System.Collections.Generic.HashSet<long>(ids).Count);
+    }
+
+    static long msOfYear()
+    {
+        var now = DateTime.UtcNow;
+        return now.AddYears(1 - now.Year).Ticks / 10000;
     }
 
     [Fact]

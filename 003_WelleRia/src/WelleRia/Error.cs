@@ -54,7 +54,7 @@ namespace WelleRia
 			{
 
 
-				StackFrame sf = new StackFrame(1, true);
+				StackFrame sf = new StackFrame(2, true);
 				Type t = sf.GetMethod().ReflectedType;
 				if (t != null) return t.Name + "." + sf.GetMethod().Name + "()";
 				else return sf.GetMethod().Name + "()";

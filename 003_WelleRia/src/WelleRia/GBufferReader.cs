@@ -37,6 +37,11 @@ namespace WelleRia
 				ms = new MemoryStream(buf);
 				br = new BinaryReader(ms);
 			}
+			else
+			{
+				ms = new MemoryStream();
+				br = new BinaryReader(ms);
+			}
 		}
 
 		#region IDisposable Members
@@ -122,7 +127,7 @@ namespace WelleRia
 		public byte[] ReadBytes()
 		{
 			int cnt = br.ReadInt32();
-			return cnt > 0 ? br.ReadBytes(cnt) : null;
+			return cnt >= 0 ? br.ReadBytes(cnt) : null;
 		}
 
 		public DateTime ReadDateTime()

@@ -41,7 +41,7 @@ namespace WelleRia
 		public GBufferWriter(int size)
 		{
 
-			ms = new MemoryStream(new byte[size]);
+			ms = new MemoryStream(size);
 			bw = new BinaryWriter(ms);
 		}
 

@@ -147,9 +147,9 @@ namespace WelleRia
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
-
+				Error.AddError(ex);
 			}
 		}
 	}

@@ -90,7 +90,7 @@ namespace WelleRia
         {
             get
             {
-                int n;
+                int n, rb;
                 DateTime dt;
                 lock(uinLocker)
                 { 
@@ -101,6 +101,8 @@ namespace WelleRia
                     n = currNum;
 
                     dt = DateTime.UtcNow;
+                    // Next excludes its upper bound, so rb is 0..62 and bit 63 is never set here.
+                    rb = r.Next(0, 63);
                 }
                 // The year offset from 2000 is folded (an offset of 74 becomes 24) and the date is
                 // moved to that year. This keeps milliseconds since year 1 below 2^41, so after
@@ -111,8 +113,6 @@ namespace WelleRia
                 long un = (fromD.Ticks / 10000);
                 un <<= 16;
                 un |= (uint)n;
-                // Next excludes its upper bound, so rb is 0..62 and bit 63 is never set here.
-                int rb = r.Next(0, 63);
                 un |= (long)rb << 57;
                 if (un < 0) un &= long.MaxValue;
                 return un;
@@ -133,27 +133,31 @@ namespace WelleRia
 
         public static long NewPropID(int propNum)
         {
-            // This counter is shared with NewUin.
-            System.Threading.Interlocked.Increment(ref currNum);
             DateTime dt;
             long un;
-            while (true)
+            lock (uinLocker)
             {
-                dt = DateTime.UtcNow;
-                // Milliseconds since the start of the current year are below 2^35, so after 28
-                // bits of shifting the result stays below bit 63.
-                DateTime fromD = dt.AddYears((dt.Year * -1) + 1);
-                un = (fromD.Ticks / 10000);
-                un <<= 13;
-                // At 0x1FFF the counter resets to 0 and the loop waits 1 ms, so the restarted
-                // count gets a later millisecond.
-                if (System.Threading.Interlocked.CompareExchange(ref currNum, 0, 0b1_1111_1111_1111) != 0b1_1111_1111_1111)
+                // This counter is shared with NewUin, so it is read and reset under its lock.
+                System.Threading.Interlocked.Increment(ref currNum);
+                while (true)
                 {
-                    break;
+                    dt = DateTime.UtcNow;
+                    // Milliseconds since the start of the current year are below 2^35, so after 28
+                    // bits of shifting the result stays below bit 63.
+                    DateTime fromD = dt.AddYears((dt.Year * -1) + 1);
+                    un = (fromD.Ticks / 10000);
+                    un <<= 13;
+                    // From 0x1FFF on (NewUin counts up to 0xFFFE) the counter resets to 0 and the
+                    // loop waits 1 ms, so the restarted count gets a later millisecond.
+                    if (currNum < 0b1_1111_1111_1111)
+                    {
+                        break;
+                    }
+                    currNum = 0;
+                    System.Threading.Thread.Sleep(1);
                 }
-                System.Threading.Thread.Sleep(1);
+                un |= currNum;
             }
-            un |= currNum;
             // Layout: milliseconds << 28, counter << 15, propNum in the low 15 bits. propNum must
             // be 0..0x7FFF.
             un <<= 15;
@@ -176,9 +180,9 @@ namespace WelleRia
             if (String.IsNullOrEmpty(s) || s == "0") return Uin.EmptyUin;
             if (!Regex.IsMatch(s, @"\A\b[0-9a-fA-F]+\b\Z")) return Uin.EmptyUin;  // не 16ричная строка
             long n;
-            // Only a 16-character string holding an uppercase A–F is read as hex. Any other
-            // accepted string is read as decimal, and a failed parse yields 0.
-            if (s.Length == 16 && (s.Contains("A") || s.Contains("E") || s.Contains("B") || s.Contains("C") || s.Contains("D") || s.Contains("F")))
+            // A 16-character string, as AsString writes it, is read as hex in either case. Any
+            // other accepted string is read as decimal, and a failed parse yields 0.
+            if (s.Length == 16)
                 long.TryParse(s, System.Globalization.NumberStyles.HexNumber, CultureInfo.CurrentCulture, out n);
             else
                 long.TryParse(s, out n);

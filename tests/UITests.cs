@@ -245,6 +245,10 @@ public class UITests
             Assert.Equal("b", combo.Node.NodeName);
             Assert.Equal(1, changes);
             Assert.Equal(popup.Width, combo.PopupWidth);
+
+            combo.Clear();
+            Assert.Equal("", combo.Text);
+            Assert.Equal("", combo.SelectedName);
         }
         finally
         {
@@ -271,6 +275,66 @@ public class UITests
 
             popup.findTextBox.Text = "E";
             Assert.Equal(new[] { "English", "Deutsch", "Group" }, names(popup.Tree));
+        }
+        finally
+        {
+            popup.Hide();
+            combo.FindForm().Dispose();
+        }
+    }
+
+    [Fact]
+    public void ComboBoxPopup_KeysAndExpandWorkForTheComboThatOwnsIt()
+    {
+        // A combo that dropped the shared popup before and is gone since.
+        var gone = comboOnForm("x");
+        gone.DropDown();
+        gone.TreeForm.Hide();
+        gone.FindForm().Dispose();
+
+        var combo = comboOnForm("English", "Deutsch");
+        combo.UseTree = true;
+        var group = node("Group");
+        group.IsFolder = true;
+        group.Add(node(new string('x', 40)));
+        combo.Nodes.Add(group);
+        combo.DropDown();
+        var popup = combo.TreeForm;
+        var tree = popup.Tree;
+        Action<Keys> press = k =>
+        {
+            var m = Message.Create(tree.Handle, 0x0100, (IntPtr)k, IntPtr.Zero);
+            if (!popup.PreFilterMessage(ref m)) Win32.SendMessage(tree.Handle, 0x0100, (IntPtr)k, IntPtr.Zero);
+        };
+        try
+        {
+            // Collapsed children are not measured.
+            popup.SetWidth();
+            Assert.Equal(popup.DefWidth, popup.Width);
+
+            int y = 0;
+            while (tree.GetNodeAt(2, y) != group) y++;
+            click(tree, 2, y + 2);
+            Assert.True(group.IsExpandedInTree(tree));
+            Assert.True(popup.Width >= 400);
+            var below = combo.Parent.PointToScreen(new Point(combo.Left, combo.Bottom));
+            Assert.Equal(Math.Min(21 * 4 + 10, Screen.FromControl(combo).WorkingArea.Bottom - below.Y), popup.Height);
+
+            // Enter toggles the selected folder once.
+            tree.SelectedNode = group;
+            press(Keys.Return);
+            Assert.False(group.IsExpandedInTree(tree));
+
+            // Arrow keys leave the search alone; the first letter opens it once.
+            int height = popup.Height;
+            press(Keys.Down);
+            Assert.Equal(height, popup.Height);
+            Assert.Equal("", popup.findTextBox.Text);
+            press(Keys.E);
+            press(Keys.N);
+            Assert.Equal(height + popup.findPanel.Height, popup.Height);
+            Assert.Equal("en", popup.findTextBox.Text);
+            Assert.Equal(new[] { "English" }, names(tree));
         }
         finally
         {
@@ -367,10 +431,18 @@ public class UITests
         var child = node("child");
         root.Add(parent);
         parent.Add(child);
+        parent.IsStatic = true;
+        parent.NodeState = 2;
+        parent.KeyImageIndex = 3;
+        parent.OnDrawIcon = n => { };
         parent.Free();
         Assert.Empty(root.Nodes);
         Assert.False(parent.Use || child.Use);
         Assert.Equal("", parent.NodeName);
+        Assert.False(parent.IsStatic);
+        Assert.Equal(0, parent.NodeState);
+        Assert.Equal(-1, parent.KeyImageIndex);
+        Assert.Null(parent.OnDrawIcon);
         Assert.Contains(parent, UITreeNode.Pool);
         Assert.Contains(child, UITreeNode.Pool);
         parent.Free();
@@ -463,6 +535,13 @@ public class UITests
         Assert.Equal(7, back.NumID);
         Assert.Equal(3, back.ImageIndex);
 
+        // Renaming to the same name keeps the node's folder and what lies below it.
+        var inner = node("Sub");
+        item.Add(inner);
+        inner.SaveNode();
+        item.RenameNode();
+        Assert.True(File.Exists(dir + "Folder/Item/Sub/Sub.dat"));
+
         item.DeleteNode();
         Assert.False(Directory.Exists(dir + "Folder/Item"));
         Assert.Empty(folder.Nodes);
@@ -506,6 +585,29 @@ public class UITests
             Assert.True(copy.IsExpandedInTree(copyTree));
             Assert.Equal(5, copy.Nodes[0].NumID);
             Assert.Same(copy, copy.Nodes[0].Parent);
+        }
+
+        // A freed tree's items come back from the pool with empty field lists.
+        new SkinStringReader(new[] { "O.A", "P.X=1", "E.A" }).RootObject.Free();
+        var second = new SkinStringReader(new[] { "O.B", "P.Y=2", "E.B" }).RootObject.ReadObject(0);
+        Assert.Equal("B", second.Name);
+        Assert.Equal("2", second.ReadObject(0).Value);
+
+        // Dates are written as they are read back, whatever the culture's calendar.
+        var date = new DateTime(2024, 5, 6, 7, 8, 9);
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+            using (var sw = new SkinStringWriter())
+            {
+                sw.WriteField("", "D", date);
+                Assert.Equal(date, new SkinStringReader(sw.GetLines()).RootObject.ReadDateTime("D"));
+            }
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
         }
     }
 
@@ -664,6 +766,85 @@ public class UITests
         }
     }
 
+    class TitleForm : UIForm
+    {
+        public int SysCommands;
+        protected override void DefWndProc(ref Message m)
+        {
+            if (m.Msg == 0x0112) SysCommands++;
+            base.DefWndProc(ref m);
+        }
+    }
+
+    [Fact]
+    public void Form_TitleButtonsAreMadeOnceAndCloseOnce()
+    {
+        var form = new TitleForm { UseCloseBut = true };
+        int closed = 0;
+        bool cancel = true;
+        form.Closed += (s, e) => closed++;
+        form.FormClosing += (s, e) => e.Cancel = cancel;
+        try
+        {
+            form.Show();
+            var close = form.Controls.OfType<UIButton>().Single(b => b.Text == "X");
+            Assert.Equal(3, form.Controls.OfType<UIButton>().Count());
+
+            // A maximize goes through the default handling once.
+            Win32.SendMessage(form.Handle, 0x0112, (IntPtr)0xF030, IntPtr.Zero);
+            Assert.Equal(1, form.SysCommands);
+
+            // A new text is painted at once.
+            int repaints = 0;
+            close.Invalidated += (s, e) => repaints++;
+            close.Text = "x";
+            Assert.True(repaints > 0);
+
+            click(close, 5, 5);
+            Assert.Equal(0, closed);
+            Assert.True(form.Visible);
+            cancel = false;
+            // The press alone clicks; the form is gone before a release.
+            Win32.SendMessage(close.Handle, 0x0201, (IntPtr)1, point(5, 5));
+            Assert.Equal(1, closed);
+        }
+        finally
+        {
+            form.Dispose();
+        }
+    }
+
+    class PlainControl : UIControl { }
+
+    static Color pixel(Control c, int x, int y)
+    {
+        using (var b = new Bitmap(c.Width, c.Height))
+        {
+            c.DrawToBitmap(b, new Rectangle(0, 0, c.Width, c.Height));
+            return b.GetPixel(x, y);
+        }
+    }
+
+    [Fact]
+    public void Controls_PaintTheirCurrentColoursAndBars()
+    {
+        var plain = new PlainControl { Size = new Size(20, 20), BackColor = Color.Red };
+        Assert.Equal(Color.Red.ToArgb(), pixel(plain, 5, 5).ToArgb());
+        plain.BackColor = Color.Blue;
+        Assert.Equal(Color.Blue.ToArgb(), pixel(plain, 5, 5).ToArgb());
+
+        // Vertical set after the size, as the designer does; a bar at half fills the lower half.
+        var bar = new UIProgressBar { Size = new Size(20, 80), ForeColor = Color.Lime };
+        bar.Vertical = true;
+        bar.Value = 50;
+        Assert.Equal(Color.Lime.ToArgb(), pixel(bar, 10, 70).ToArgb());
+        Assert.NotEqual(Color.Lime.ToArgb(), pixel(bar, 10, 20).ToArgb());
+        bar.Maximum = 0;
+        Assert.NotEqual(Color.Lime.ToArgb(), pixel(bar, 10, 70).ToArgb());
+        plain.Dispose();
+        bar.Dispose();
+    }
+
     [Fact]
     public void Drawing_HelpersScaleColoursAndRegions()
     {
@@ -694,5 +875,15 @@ public class UITests
             Assert.False(control.Region.IsVisible(1, 1));
             Assert.False(control.Region.IsVisible(6, 8));
         }
+
+        // Each corner whose flag is off stays square, and the sides stay straight.
+        var rect = new RectangleF(10, 20, 100, 50);
+        var corners = new[] { new PointF(11, 21), new PointF(109, 21), new PointF(11, 69), new PointF(109, 69) };
+        for (int off = 0; off < 4; off++)
+            using (var path = GR.GetRoundedRect(rect, 10, off != 0, off != 1, off != 2, off != 3))
+            {
+                for (int c = 0; c < 4; c++) Assert.Equal(c == off, path.IsVisible(corners[c]));
+                Assert.True(path.IsVisible(108, 45) && path.IsVisible(12, 45) && path.IsVisible(60, 68));
+            }
     }
 }

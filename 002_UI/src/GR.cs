@@ -100,6 +100,7 @@ namespace UI
             var oldRegion = control.Region;
 
             control.Region = new Region(gp);
+            gp.Dispose();
             oldRegion?.Dispose();
         }
 
@@ -270,16 +271,16 @@ namespace UI
             float radius)
         {
             var baseRect = new RectangleF(x, y, width, height);
-            var path = GetRoundedRect(baseRect, radius);
-            g.FillPath(brush, path);
+            using (var path = GetRoundedRect(baseRect, radius))
+                g.FillPath(brush, path);
         }
 
         public static void FillRoundRectangle(Graphics g, Brush brush, float x, float y, float width, float height,
             float radius, bool topLArc, bool topRArc, bool botLArc, bool botRArc)
         {
             var baseRect = new RectangleF(x, y, width, height);
-            var path = GetRoundedRect(baseRect, radius, topLArc, topRArc, botLArc, botRArc);
-            g.FillPath(brush, path);
+            using (var path = GetRoundedRect(baseRect, radius, topLArc, topRArc, botLArc, botRArc))
+                g.FillPath(brush, path);
         }
 
 
@@ -332,16 +333,16 @@ namespace UI
             float radius)
         {
             var baseRect = new RectangleF(x, y, width, height);
-            var path = GetRoundedRect(baseRect, radius);
-            g.DrawPath(pen, path);
+            using (var path = GetRoundedRect(baseRect, radius))
+                g.DrawPath(pen, path);
         }
 
         public static void DrawRoundRectangle(Graphics g, Pen pen, float x, float y, float width, float height,
             float radius, bool topLArc, bool topRArc, bool botLArc, bool botRArc)
         {
             var baseRect = new RectangleF(x, y, width, height);
-            var path = GetRoundedRect(baseRect, radius, topLArc, topRArc, botLArc, botRArc);
-            g.DrawPath(pen, path);
+            using (var path = GetRoundedRect(baseRect, radius, topLArc, topRArc, botLArc, botRArc))
+                g.DrawPath(pen, path);
         }
 
 
@@ -438,12 +439,13 @@ namespace UI
             {
                 path.AddLine(
                     new PointF((int)baseRect.Right, baseRect.Y),
-                    new PointF((int)(baseRect.Right - diameter), (int)(baseRect.Bottom - diameter))
+                    new PointF((int)baseRect.Right, (int)(baseRect.Bottom - diameter))
                     );
             }
 
             if (botRArc)
             {
+                arc.X = baseRect.Right - diameter;
                 arc.Y = baseRect.Bottom - diameter;
                 path.AddArc(arc, 0, 90);
             }
@@ -451,18 +453,19 @@ namespace UI
             {
                 path.AddLine(
                     new Point((int)baseRect.Right, (int)baseRect.Bottom),
-                    new PointF(baseRect.X, (int)baseRect.Height)
+                    new PointF(baseRect.X, (int)baseRect.Bottom)
                     );
             }
 
             arc.X = baseRect.Left;
+            arc.Y = baseRect.Bottom - diameter;
 
             if (botLArc)
                 path.AddArc(arc, 90, 90);
             else
             {
                 path.AddLine(
-                    new PointF(baseRect.X, (int)baseRect.Height),
+                    new PointF(baseRect.X, (int)baseRect.Bottom),
                     new PointF(baseRect.X, baseRect.Y)
                     );
             }

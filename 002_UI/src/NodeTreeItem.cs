@@ -18,10 +18,9 @@ namespace UI
         /// </summary>
         public static NodeTreeItem New()
         {
-            if (Pool.Count > 0)
+            NodeTreeItem res;
+            if (Pool.TryDequeue(out res))
             {
-                NodeTreeItem res;
-                Pool.TryDequeue(out res);
                 return res;
             }
             else

@@ -13,7 +13,7 @@ namespace UI
         public static Queue<SkinReadItem> Pool = new Queue<SkinReadItem>();
 
         /// <summary>
-        /// An item from the pool keeps its old Name and FieldList, because Free clears only Fields
+        /// An item from the pool keeps its old Name, because Free clears only Fields, FieldList
         /// and Value. Callers set Name again after Get.
         /// </summary>
         public static SkinReadItem Get(string dat)
@@ -41,6 +41,8 @@ namespace UI
         {
             if (oc.Fields != null)
                 oc.Fields.Clear();
+            if (oc.FieldList != null)
+                oc.FieldList.Clear();
 
             oc.Value = "";
 

@@ -4,7 +4,8 @@ namespace UI
 {
     /// <summary>
     /// Builds a SkinReadItem tree from the lines written by SkinStringWriter. Indentation is
-    /// trimmed and ignored; only the O/E markers give the nesting.
+    /// trimmed and ignored, and a value keeps its trailing spaces; only the O/E markers give the
+    /// nesting.
     /// </summary>
     public class SkinStringReader : IDisposable
     {
@@ -59,7 +60,7 @@ namespace UI
 
             while (i < buf.Length)
             {
-                string s = buf[i].Trim();
+                string s = buf[i].TrimStart();
 
                 // A line needs more than 2 characters to hold a mode letter, the '.' and at least
                 // one name character.

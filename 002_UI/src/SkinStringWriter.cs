@@ -68,7 +68,7 @@ namespace UI
 
         public void WriteField(string ws, string name, bool value) { if (value == true)/*пишем только true*/buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
 
-        public void WriteField(string ws, string name, DateTime value) { if (value != DateTime.MinValue) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString("dd.MM.yyyy HH:mm:ss")); }
+        public void WriteField(string ws, string name, DateTime value) { if (value != DateTime.MinValue) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString("dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)); }
 
         public void WriteField(string ws, string name, string value) { if (!String.IsNullOrEmpty(value)) buffer.AppendLine(ws + fs + rs + name + ts + String1310Encode(value)); }
 

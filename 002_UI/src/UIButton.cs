@@ -53,6 +53,7 @@ namespace UI
                     b2.SetPixel(x, y, nc);
                 }
             }
+            b.Dispose();
             return b2;
         }
 
@@ -66,6 +67,7 @@ namespace UI
                 icon = value;
                 // Null clears the grey copy too, so the disabled branch of OnPaint draws no stale
                 // icon.
+                disIcon?.Dispose();
                 if (icon != null)
                 {
                     disIcon = toGrayScale(icon);
@@ -131,16 +133,15 @@ namespace UI
         [System.ComponentModel.Category("Appearance")]
         public Color TextColor { get => textColor; set { textColor = value; Invalidate(); } }
         /// <summary>
-        /// Auto-property: the text is stored here, not in the base Control, so setting it does not
-        /// reach the base setter or its change handling.
+        /// Kept in the base Control, so a change raises TextChanged and repaints.
         /// </summary>
         [System.ComponentModel.Browsable(true)]
         [System.ComponentModel.Category("Appearance")]
         public override string Text
         {
-            get;
+            get => base.Text;
 
-            set;
+            set => base.Text = value;
         }
         public bool ShowFrame { get => showFrame; set { showFrame = value; Invalidate(); } }
 
@@ -375,10 +376,16 @@ LinearGradientMode.Vertical);
                     // Only a custom TextColor gets its own brush; the theme default keeps the
                     // shared brushes so hover and focus colours still apply.
                     if (textBrush == null || textBrush.Color != textColor)
+                    {
+                        textBrush?.Dispose();
                         textBrush = new SolidBrush(textColor);
+                    }
                 }
                 else
+                {
+                    textBrush?.Dispose();
                     textBrush = null;
+                }
                 // Shadow first, offset by 1 px, then the text on top; swapping the order hides the
                 // text under its shadow.
                 g.DrawString(Text, Font, UIConst.BrushTextShadow,

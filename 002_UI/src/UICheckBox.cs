@@ -104,6 +104,7 @@ namespace UI
         {
             base.OnForeColorChanged(e);
             //Change Text Color
+            textBrush?.Dispose();
             textBrush = null;
         }
 
@@ -113,7 +114,10 @@ namespace UI
 
             // Brushes are cached and rebuilt only when the colour differs.
             if (bgBrush == null || bgBrush.Color != BackColor)
+            {
+                bgBrush?.Dispose();
                 bgBrush = new SolidBrush(BackColor);
+            }
 
             e.Graphics.FillRectangle(bgBrush, ClientRectangle);
 

@@ -202,7 +202,9 @@ namespace UI
             {
                 ms.Position = 0;
                 //Загружаем иконку на кнопку
-                skinButton1.Icon = Image.FromStream(ms);
+                // A copy, since an image read from a stream needs that stream for its whole life.
+                using (Image img = Image.FromStream(ms))
+                    skinButton1.Icon = new Bitmap(img);
             }
             skinButton1.IconX = 0; skinButton1.IconY = 0;
             skinButton1.Size = new Size(19, 19);
@@ -235,7 +237,7 @@ namespace UI
 
         public void Clear()
         {
-            currNode = null;
+            Node = null;
             foreach (var item in Nodes)
             {
                 // Only nodes with Use set are freed; the list is emptied either way.
@@ -259,14 +261,14 @@ namespace UI
 
             var popUpPos = this.PointToScreen(new Point(0, 20));
 
-            // The expand handler is set only once, on the shared tree, so it stays tied to the
-            // first combo that dropped it. It limits the height to 600 px and to the screen space
-            // below the combo.
+            // The expand handler is set only once, on the shared tree, so it works on the combo
+            // that owns the popup (CBox). It limits the height to 600 px and to the screen space
+            // below that combo.
             if (treeForm.Tree.OnNodeExpanded == null)
             {
                 treeForm.Tree.OnNodeExpanded = node =>
                 {
-
+                    var box = treeForm.CBox;
                     var c = treeForm.Tree.OpenedNodesCount;
                     const int limitMax = 600;
                     // Each row takes RowHeight+1 plus 10 px of margin; with RowHeight 20 and 5
@@ -275,13 +277,13 @@ namespace UI
                     if (n > limitMax) treeForm.Height = limitMax; else
                     treeForm.Height = n;
 
-                    Screen curScreen = Screen.FromControl(this);
+                    Screen curScreen = Screen.FromControl(box);
 
-                    Point p1 = Parent.PointToScreen(new Point(Left, Top + Height));
+                    Point p1 = box.Parent.PointToScreen(new Point(box.Left, box.Top + box.Height));
 
-                    if (curScreen.WorkingArea.Height - p1.Y < treeForm.Height)
+                    if (curScreen.WorkingArea.Bottom - p1.Y < treeForm.Height)
                     {
-                        treeForm.Height = curScreen.WorkingArea.Height - p1.Y;
+                        treeForm.Height = curScreen.WorkingArea.Bottom - p1.Y;
                     }
 
                     treeForm.SetWidth();
@@ -361,9 +363,9 @@ namespace UI
 
             // The height is trimmed so the popup does not run past the bottom of the working area;
             // it always opens below the combo.
-            if (screen.WorkingArea.Height - p.Y < treeForm.Height)
+            if (screen.WorkingArea.Bottom - p.Y < treeForm.Height)
             {
-                treeForm.Height = screen.WorkingArea.Height - p.Y;
+                treeForm.Height = screen.WorkingArea.Bottom - p.Y;
             }
 
             treeForm.Tree.CalcAll();
@@ -442,7 +444,7 @@ namespace UI
             {
                 // When the combo is hidden, its open popup is closed and the shared tree is
                 // emptied.
-                if (treeForm.Visible)
+                if (treeForm.Visible && treeForm.CBox == this)
                 {
                     treeForm.Visible = false;
                     treeForm.Tree.Clear();
@@ -454,14 +456,14 @@ namespace UI
         {
             if (keyData == Keys.Up)
             {
-                // Up and Down change the value at once without opening the popup. A current node
-                // that is not in Nodes is left unchanged.
-                MoveUp();
+                // Up and Down change the value at once without opening the popup, unless the combo
+                // is ReadOnly. A current node that is not in Nodes is left unchanged.
+                if (!ReadOnly) MoveUp();
                 return true;
             }
             else if (keyData == Keys.Down)
             {
-                MoveDown();
+                if (!ReadOnly) MoveDown();
                 return true;
             }
             else return base.ProcessCmdKey(ref msg,keyData);

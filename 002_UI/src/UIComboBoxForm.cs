@@ -102,26 +102,26 @@ namespace UI
                 if (e.KeyCode == Keys.Escape)
                 {
                     e.Handled = true;
-                    e.SuppressKeyPress = false;
+                    e.SuppressKeyPress = true;
                     Hide();
                     findTextBox.Text = "";
                 }
                 else if (e.KeyCode == Keys.Up)
                 {
                     e.Handled = true;
-                    e.SuppressKeyPress = false;
+                    e.SuppressKeyPress = true;
                     Tree.SelectPriorNode();
                 }
                 else if (e.KeyCode == Keys.Down)
                 {
                     e.Handled = true;
-                    e.SuppressKeyPress = false;
+                    e.SuppressKeyPress = true;
                     Tree.SelectNextNode();
                 }
                 else if (e.KeyCode == Keys.Return)
                 {
                     e.Handled = true;
-                    e.SuppressKeyPress = false;
+                    e.SuppressKeyPress = true;
                     // Enter with no selection does nothing, because onNodeClick would fall through
                     // to clearing the search text.
                     if (Tree.SelectedNode != null)
@@ -189,20 +189,20 @@ namespace UI
                 {
                     onNodeClick(Tree.SelectedNode);
                 }
-                else if (args.KeyCode != Keys.Escape) //Если не esc, возможно буквы
+                else if (args.KeyCode >= Keys.D0 && args.KeyCode <= Keys.Z) //Цифры и буквы
                 {
-                    // The popup grows by the panel height so the tree keeps its visible rows when
-                    // the search panel appears.
-                    Height += findPanel.Height;
+                    // The popup grows by the panel height, once, so the tree keeps its visible rows
+                    // when the search panel appears.
+                    if (!findPanel.Visible) Height += findPanel.Height;
                     findPanel.Visible = true;
                     Tree.BringToFront();
                     // The key is turned into a character by hand, because KeyDown gives a key code
-                    // and not typed text.
+                    // and not typed text. The caret then goes to the end.
                     findTextBox.TextControl.Text += getChar(args).ToString();
-                    findTextBox.TextControl.SelectionStart = 2;
+                    findTextBox.TextControl.SelectionStart = findTextBox.TextControl.Text.Length;
                     findTextBox.TextControl.Focus();
                 }
-                else
+                else if (args.KeyCode == Keys.Escape)
                 {
                     if (findTextBox.Visible)
                     {
@@ -257,10 +257,8 @@ namespace UI
             Tree.Update();
 
             var maxLen = 0;
-            foreach (UITreeNode node in Tree.Nodes)
-            {
-                checkOpenedNode(ref maxLen, node);
-            }
+            // The root's children are the top rows, so those are measured too.
+            checkOpenedNode(ref maxLen, Tree.Node);
 
             // DefWidth is the floor, so the popup never gets narrower than the width set when it
             // was dropped.
@@ -366,9 +364,11 @@ namespace UI
                 var key = (Keys)((int)m.WParam & 0xFFFF);
                 if (key == Keys.Return)
                 {
+                    // Taken here, so the focused control's own Enter handling does not pick again.
                     onNodeClick(Tree.SelectedNode);
+                    return true;
                 }
-                else if (key > Keys.D0 && key < Keys.NumPad5)
+                else if ((key >= Keys.D0 && key <= Keys.Z) || (key >= Keys.NumPad0 && key <= Keys.NumPad9))
                 {
                     if (!findPanel.Visible)
                     {
@@ -399,7 +399,7 @@ namespace UI
                     Hide();
                 }
             }
-            // Always false, so messages are passed on and not swallowed.
+            // Apart from Enter, messages are passed on and not swallowed.
             return false;
         }
 

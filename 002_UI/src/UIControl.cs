@@ -24,7 +24,7 @@ namespace UI
         /// </summary>
         [System.ComponentModel.Browsable(true)]
         [System.ComponentModel.Category("Appearance")]
-        public int Interval { get => interval; set { interval = value; Invalidate(); } }
+        public int Interval { get => interval; set { interval = value; Invalidate(); if (Parent != null && Parent is UIStackPanel) ((UIStackPanel)Parent).UpdateControlPos(); } }
 
         /// <summary>
         /// Replaces the whole GWL_STYLE value, not individual bits, and returns the previous style.
@@ -87,11 +87,18 @@ namespace UI
         protected override void OnPaint(PaintEventArgs e)
         {
 
-            // The brush is created once from the first BackColor, so later BackColor changes are
-            // not painted by this base method.
-            if (bgBrush == null)
+            // The brush is cached and rebuilt only when BackColor has changed.
+            if (bgBrush == null || bgBrush.Color != BackColor)
+            {
+                bgBrush?.Dispose();
                 bgBrush = new SolidBrush(BackColor);
+            }
             e.Graphics.FillRectangle(bgBrush, ClientRectangle);
+        }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) bgBrush?.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

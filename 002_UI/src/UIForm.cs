@@ -18,7 +18,12 @@ namespace UI{
         public bool CenterCaption
         {
             get { return centerCaption; }
-            set { centerCaption = value; Invalidate(); }
+            set
+            {
+                centerCaption = value;
+                if (!DesignMode) sf.Alignment = value ? StringAlignment.Center : StringAlignment.Near;
+                Invalidate();
+            }
         }
 
         [Browsable(true)]
@@ -235,7 +240,6 @@ namespace UI{
         
         protected override void OnCreateControl(){
             base.OnCreateControl();
-            backColor=UIConst.MainColor;
             isDesignMode=getDesignMode();
         }
         
@@ -283,11 +287,12 @@ namespace UI{
         }
         
         /// <summary>
-        /// Creates the button when enabled and disposes it otherwise; each call while enabled
-        /// creates a new button without removing an earlier one.
+        /// Creates the button when enabled and disposes it otherwise; a call while enabled
+        /// replaces an earlier button.
         /// </summary>
         private void setCloseBut(){
             if (UseCloseBut && useTitleBar){
+                closeBut?.Dispose();
                 closeBut = new UIButton();
                 closeBut.Parent = this;
                 closeBut.Height = buttonHeight;
@@ -303,11 +308,9 @@ namespace UI{
                 closeBut.Font = new Font(new FontFamily("Arial Black"), 10, FontStyle.Bold);
                 closeBut.ForeColor = Color.LightGray;
                 closeBut.HLColor = Color.FromArgb(190, 250, 20,20);
-                // Close() runs first; OnClosed is then raised again by hand with null args and
-                // OnCloseByButton fires last.
+                // Close() runs first and raises Closed itself; OnCloseByButton fires last.
                 closeBut.Click += (object b, EventArgs c) => {
                     this.Close();
-                    OnClosed(null);
                     if (OnCloseByButton != null) OnCloseByButton();
             };
                 closeBut.RefreshBrush();
@@ -326,6 +329,7 @@ namespace UI{
         
         private void setMaxBut(){
             if (UseMaxBut && useTitleBar){
+                maxBut?.Dispose();
                 maxBut = new UIButton();
                 maxBut.Parent = this;
                 maxBut.Height = buttonHeight;
@@ -366,6 +370,7 @@ namespace UI{
 
         private void setHideBut(){
             if (UseHideBut && useTitleBar){
+                hideBut?.Dispose();
                 hideBut = new UIButton();
                 hideBut.Parent = this;
                 hideBut.Height = buttonHeight;
@@ -401,8 +406,7 @@ namespace UI{
         }
 
         /// <summary>
-        /// The caption alignment is fixed here once at load, so changing CenterCaption afterwards
-        /// only affects the designer-drawn branch.
+        /// The caption alignment is set here at load; CenterCaption's setter changes it later.
         /// </summary>
         private void init(){
             FormBorderStyle =FormBorderStyle.None;
@@ -459,14 +463,14 @@ namespace UI{
             // In the designer buttons are re-positioned on every paint, because Width changes
             // there without runtime resize events.
             if (this.DesignMode){
-                if (UseCloseBut && useTitleBar)
+                if (UseCloseBut && useTitleBar && closeBut != null)
                 {
                     if (closeBut.Left != Width - Padding.Right - 4 - closeBut.Width)
                     {
                         closeBut.Left = Width - Padding.Right - 4 - closeBut.Width;
                     }
                 }
-                if (UseMaxBut && useTitleBar){
+                if (UseMaxBut && useTitleBar && maxBut != null){
                     if (closeBut!=null){
                         if (maxBut.Left!=closeBut.Left - 2 - maxBut.Width) maxBut.Left=closeBut.Left - 2 - maxBut.Width;
                     }
@@ -475,7 +479,7 @@ namespace UI{
                     }
                 }
                 
-                if (UseHideBut && useTitleBar){
+                if (UseHideBut && useTitleBar && hideBut != null){
                     if (maxBut!=null){
                         if (hideBut.Left!=maxBut.Left - 2 - hideBut.Width) hideBut.Left=maxBut.Left - 2 - hideBut.Width;
                     }
@@ -560,11 +564,13 @@ namespace UI{
                         base.WndProc(ref m);
                         restoreTimer.Enabled = true;
                         if (onRestore != null) onRestore();
+                        return;
                     }
                     if (m.WParam==new IntPtr(61488)) //SC_MAXIMIZE
                     {
                         base.WndProc(ref m);
                         if (onRestore != null) onRestore();
+                        return;
                     }
                 }
                     break;

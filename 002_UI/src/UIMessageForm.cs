@@ -74,10 +74,11 @@ namespace UI
                 sc = Screen.FromControl(UIConst.MainForm);
 
             // Zero on an axis means centre on that axis, so an exact coordinate of 0 cannot be
-            // requested. For a 1920x1040 working area and a 381x150 form, left is (1920-381)/2 =
-            // 769 and top is (1040-150)/2 - 50 = 395, which sits 50 pixels above true centre.
-            NewLeft = posX == 0 ? (sc.WorkingArea.Width - Width) / 2 : posX;
-            NewTop = posY == 0 ? (sc.WorkingArea.Height - Height) / 2 - 50 : posY;
+            // requested. For a 1920x1040 working area at 0,0 and a 381x150 form, left is
+            // (1920-381)/2 = 769 and top is (1040-150)/2 - 50 = 395, which sits 50 pixels above
+            // true centre; the working area's own origin is added on other screens.
+            NewLeft = posX == 0 ? sc.WorkingArea.Left + (sc.WorkingArea.Width - Width) / 2 : posX;
+            NewTop = posY == 0 ? sc.WorkingArea.Top + (sc.WorkingArea.Height - Height) / 2 - 50 : posY;
 
             DialogResult = buttons == MessageBoxButtons.YesNo ? System.Windows.Forms.DialogResult.No :
                 System.Windows.Forms.DialogResult.Cancel;
@@ -200,7 +201,7 @@ namespace UI
 
     /// <summary>
     /// Each call builds a new form and blocks on it, and the field keeps only the latest one. The
-    /// result is read from the form after ShowDialog returns.
+    /// form is disposed after ShowDialog returns and its result is read then.
     /// </summary>
     public static class UIMessage
     {
@@ -217,6 +218,7 @@ namespace UI
             // axis.
             msgForm.showMsg(msg, buttons,
                 Cursor.Position.X - msgForm.Width / 2, Cursor.Position.Y - msgForm.Height / 2);
+            msgForm.Dispose();
             return msgForm.DialogResult;
         }
         //Pos
@@ -226,6 +228,7 @@ namespace UI
             msgForm = new UIMessageForm();
             msgForm.Text = title;
             msgForm.showMsg(msg, buttons, posX, posY);
+            msgForm.Dispose();
             return msgForm.DialogResult;
         }
 
@@ -236,6 +239,7 @@ namespace UI
             msgForm = new UIMessageForm();
             msgForm.Text = title;
             msgForm.showMsg(msg, buttons, pos.X, pos.Y);
+            msgForm.Dispose();
             return msgForm.DialogResult;
         }
 
@@ -246,6 +250,7 @@ namespace UI
             msgForm = new UIMessageForm();
             msgForm.Text = title;
             msgForm.showMsg(msg, buttons, 0, 0);
+            msgForm.Dispose();
             return msgForm.DialogResult;
         }
     }

@@ -57,6 +57,7 @@ namespace UI
 			set
 			{
 				radius = value;
+				updateRegion();
 				Invalidate();
 			}
 		}
@@ -303,10 +304,16 @@ namespace UI
 				if (textColor != UIConst.TextColor)
 				{
 					if (textBrush == null || textBrush.Color != textColor)
+					{
+						textBrush?.Dispose();
 						textBrush = new SolidBrush(textColor);
+					}
 				}
 				else
+				{
+					textBrush?.Dispose();
 					textBrush = null;
+				}
 
 				//тень текста
 				g.DrawString(Text, Font, UIConst.BrushTextShadow,

@@ -99,6 +99,8 @@ namespace UI
             set
             {
                 this.vertical = value;
+                // The bar takes the control's cross size at once, as OnSizeChanged keeps it.
+                this.barRect = vertical ? new Rectangle(0, 0, Width, 0) : new Rectangle(0, 0, 0, Height);
                 this.Invalidate();
             }
         }
@@ -119,7 +121,8 @@ namespace UI
             {
                 this.backColor = value;
                 if(this.bgBrush!=null) this.bgBrush.Dispose();
-                this.bgBrush = new System.Drawing.SolidBrush(backColor);
+                // Made again on paint from BackColor, which gives the parent's colour for Empty.
+                this.bgBrush = null;
             }
         }
         public override Color ForeColor
@@ -168,8 +171,8 @@ namespace UI
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            // Both brushes stay null until a colour setter runs. In that case they are created on
-            // first paint from the current colours.
+            // Each brush is created here from the current colour when it is null: barBrush until
+            // ForeColor is set, bgBrush until the first paint and after each BackColor change.
             if (bgBrush == null)
                 bgBrush = new System.Drawing.SolidBrush(this.BackColor);
             
@@ -181,9 +184,9 @@ namespace UI
 
             if (this.vertical)
             {
-                // Integer arithmetic that needs maximum to be nonzero; the bar grows up from the
-                // bottom. Example: val 25, maximum 100 and Height 80 give a 20 px bar at Y 60.
-                this.barRect.Height = (this.val * this.Height) / this.maximum;
+                // The bar grows up from the bottom, and a maximum of zero or less gives no bar.
+                // Example: val 25, maximum 100 and Height 80 give a 20 px bar at Y 60.
+                this.barRect.Height = maximum > 0 ? (this.val * this.Height) / this.maximum : 0;
                 this.barRect.Y = this.Height - this.barRect.Height;
             }
             else  // This is a horizontal progress bar
@@ -213,6 +216,15 @@ namespace UI
             r.Width -= 1;
             r.Height -= 1;
             e.Graphics.DrawRectangle(Pens.Gray, r);
+        }
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                barBrush?.Dispose();
+                bgBrush?.Dispose();
+            }
+            base.Dispose(disposing);
         }
         #endregion
     }

@@ -107,7 +107,8 @@ namespace UI
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
-			// A new underlined Font is allocated on every paint and is never disposed.
+			// The underlined Font is made again on every paint, and the previous one is disposed.
+			activeFont?.Dispose();
 			activeFont = new Font(Font.Name, Font.Size, Font.Style | FontStyle.Underline);
 			if (OnlyText)
 			{

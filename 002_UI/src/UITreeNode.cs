@@ -283,9 +283,8 @@ namespace UI
         public static UITreeNode New()
         {
             UITreeNode res = null;
-            if (Pool.Count > 0)
+            if (Pool.TryDequeue(out res))
             {
-                Pool.TryDequeue(out res);
                 res.Enabled = true;
                 res.NodeID = Uin.NewUin;
                 res.Use = true;
@@ -420,6 +419,12 @@ namespace UI
             NodeFullName = "";
             NewNode = false;
             Values = null;
+            IsStatic = false;
+            IsDynamic = false;
+            NodeState = 0;
+            OnDrawIcon = null;
+            ImageIndex = 0;
+            KeyImageIndex = -1;
         }
         #endregion
 
@@ -890,13 +895,13 @@ namespace UI
                     {
                         UITreeNode pn = Parent;
                         bool res = true;
-                        for (; pn != null; pn = pn.Parent)
+                        for (; pn != null && pn != tr.Node; pn = pn.Parent)
                         {
-                            for (int ii = 0; ii < treeList.Count; ii++)
+                            for (int ii = 0; ii < pn.treeList.Count; ii++)
                             {
-                                if (treeList[ii].Tree == tr)
+                                if (pn.treeList[ii].Tree == tr)
                                 {
-                                    if (!treeList[ii].IsExpanded) { res = false; }
+                                    if (!pn.treeList[ii].IsExpanded) { res = false; }
                                 }
                             }
                         }
@@ -1786,7 +1791,7 @@ namespace UI
                                 KeyValueID = t.ReadInt32();
                                 break;
                             case tagKeyID:
-                                KeyID = t.ReadInt32();
+                                KeyID = t.ReadInt64();
                                 break;
                             case tagKeyTyp:
                                 KeyTyp = t.ReadInt32();
@@ -1795,7 +1800,7 @@ namespace UI
                                 Typ = t.ReadInt32();
                                 break;
                             case tagTypID:
-                                TypID = t.ReadInt32();
+                                TypID = t.ReadInt64();
                                 break;
                             case tagTableName:
                                 TableName = t.ReadString();
@@ -1977,8 +1982,9 @@ namespace UI
                                 string old = new DirectoryInfo(v).Name;
                                 if (File.Exists(SaveDir + old + ".dat")) File.Delete(SaveDir + old + ".dat");
                             }
-                            else
+                            else if (v != SaveDir)
                             {
+                                // The old folder goes only when it is not the node's own folder.
                                 Utils.DeleteDir(v);
                             }
                         }

@@ -19,8 +19,7 @@ namespace WelleRia
 
 		public static void AddError(Exception ee)
 		{
-			if (OnError != null)
-				OnError?.Invoke(GetCurrentMethodName() + " " + ee.Message + " " + getLineNum(ee));
+			OnError?.Invoke(GetCurrentMethodName() + " " + ee.Message + " " + getLineNum(ee));
 		}
 
 		public static void AddLog(string ee)

@@ -115,17 +115,17 @@ namespace WelleRia
 		public void Write(byte[] n)
 		{
 			if (n == null)
-				bw.Write((Int32)(-1));
+				bw.Write(-1);
 			else
 			{
-				bw.Write((Int32)(n.Length));
+				bw.Write(n.Length);
 				bw.Write(n);
 			}
 		}
 
 		public void Write(byte[] n, int sz)
 		{
-			bw.Write((Int32)(sz));
+			bw.Write(sz);
 			bw.Write(n, 0, sz);
 		}
 

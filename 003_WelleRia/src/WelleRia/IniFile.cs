@@ -54,8 +54,7 @@ namespace WelleRia
 
 		public string Serialize()
 		{
-			string str = "";
-			System.Text.StringBuilder sb = new System.Text.StringBuilder(str);
+			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			foreach (string key in Data.Keys)
 				sb.AppendLine(key + "=" + Data[key]);
 			return sb.ToString();

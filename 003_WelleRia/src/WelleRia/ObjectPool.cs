@@ -15,14 +15,12 @@ namespace WelleRia
             {
                 for (int i = 0, sz = pool.Length; i < sz; i++)
                 {
-                    T ss = null;
-                    Interlocked.Exchange(ref ss, pool[i]);
+                    T item = pool[i];
 
-                    if (Interlocked.CompareExchange(ref ss.Use, 1, 0) == 0)
+                    if (Interlocked.CompareExchange(ref item.Use, PoolState.USED, PoolState.FREE) == PoolState.FREE)
                     {
-                        T t = ss;
-                        t.Init();
-                        return t;
+                        item.Init();
+                        return item;
                     }
                 }
 
@@ -31,7 +29,7 @@ namespace WelleRia
                     T[] arr = new T[pool.Length + 1];
                     System.Array.Copy(pool, arr, pool.Length);
                     T t = new T();
-                    t.Use = 1;
+                    t.Use = PoolState.USED;
                     t.Init();
                     arr[arr.Length - 1] = t;
                     Interlocked.Exchange(ref pool, arr);
@@ -57,10 +55,10 @@ namespace WelleRia
 
         public async void Free()
         {
-            Interlocked.Exchange(ref Use, 2);
+            Interlocked.Exchange(ref Use, PoolState.PREPARE);
             FreePrepare();
             await Task.Delay(100); // ждем для завершения всех потоков работающих с объектом
-            Interlocked.Exchange(ref Use, 0);
+            Interlocked.Exchange(ref Use, PoolState.FREE);
         }
         public virtual void Init() { }
     }

@@ -27,34 +27,32 @@ namespace UI
             var gp = Cursor.Position;
             var p = c.PointToClient(gp);
 
-            bool flag = false;
+            bool moved = false;
 
             //y
-            var ngp = (int)(gp.Y / (GRID_STEP * 1.0f)) * GRID_STEP;
+            var ngp = gp.Y / GRID_STEP * GRID_STEP;
             if (ngp - p.Y != r.Top + p.Y)
             {
                 r.Top = ngp - startPos.Y;
                 // Snapping truncates toward zero. With step 8, cursor Y 205 gives 200, startPos.Y
                 // 12 gives Top 188, and that snaps to 184. Negative values move toward zero, so -5
                 // becomes 0.
-                var nr = (int)(r.Top / (GRID_STEP * 1.0f)) * GRID_STEP;
-                r.Top = nr;
+                r.Top = r.Top / GRID_STEP * GRID_STEP;
 
-                flag = true;
+                moved = true;
             }
 
             //x
-            ngp = (int)(gp.X / (GRID_STEP * 1.0f)) * GRID_STEP;
+            ngp = gp.X / GRID_STEP * GRID_STEP;
             if (ngp - p.X != r.Left + p.X)
             {
                 r.Left = ngp - startPos.X;
-                var nr = (int)(r.Left / (GRID_STEP * 1.0f)) * GRID_STEP;
-                r.Left = nr;
+                r.Left = r.Left / GRID_STEP * GRID_STEP;
 
-                flag = true;
+                moved = true;
             }
 
-            if (flag)
+            if (moved)
             {
                 // Bottom and Right are rebuilt from the control size, so a move never resizes it.
                 r.Bottom = r.Top + c.Height;
@@ -165,10 +163,9 @@ namespace UI
         /// (10,0,10,10) goes to (10,0,80,10), and the centre (10,10,10,10) goes to (10,10,80,40). A
         /// w or h below padding.Horizontal or padding.Vertical gives negative centre sizes.
         /// </summary>
-        public static void Draw9SliceImage(Graphics graphics, Image sourceImage, Padding pd,
+        public static void Draw9SliceImage(Graphics graphics, Image sourceImage, Padding padding,
             int w, int h)
         {
-            var padding = pd;
             //Size const
             var destinationSize = new Rectangle(0, 0, w, h);
             //

@@ -9,10 +9,10 @@ namespace UI
     /// </summary>
     public class SkinStringReader : IDisposable
     {
-        private const string os = "O";
-        private const string fs = "P";
-        private const string es = "E";
-        private const string ts = "=";
+        private const string OBJECT = "O";
+        private const string FIELD = "P";
+        private const string END = "E";
+        private const string VALUE = "=";
 
         private string[] buf;
         private SkinReadItem obj;
@@ -68,14 +68,14 @@ namespace UI
                 {
                     string t = s.Substring(0, 1);
 
-                    if (t == fs)
+                    if (t == FIELD)
                     {
-                        if (s.Contains(ts))
+                        if (s.Contains(VALUE))
                         {
                             // The name lies between the '.' and the first '='; any later '=' stays
                             // in the value.
-                            string name = s.Substring(2, s.IndexOf(ts) - 2);
-                            string value = s.Substring(s.IndexOf(ts) + 1);
+                            string name = s.Substring(2, s.IndexOf(VALUE) - 2);
+                            string value = s.Substring(s.IndexOf(VALUE) + 1);
 
                             if (name != "")
                             {
@@ -93,7 +93,7 @@ namespace UI
                             }
                         }
                     }
-                    else if (t == os)
+                    else if (t == OBJECT)
                     {
                         string name = s.Substring(2);
 
@@ -116,7 +116,7 @@ namespace UI
                             i = readObj(i, o.Fields[name]);
                         }
                     }
-                    else if (t == es)
+                    else if (t == END)
                     {
                         return i;
                     }

@@ -25,54 +25,54 @@ namespace UI
             }
         }
 
-        string rs = ".";
+        string separator = ".";
 
-        string os = "O";
-        string fs = "P";
-        string es = "E";
-        string ts = "=";
+        string objectMark = "O";
+        string fieldMark = "P";
+        string endMark = "E";
+        string valueMark = "=";
 
         private StringBuilder buffer = new StringBuilder();
 
-        public void WriteObject(string ws, string name) { buffer.AppendLine(ws + os + rs + name); }
+        public void WriteObject(string ws, string name) { buffer.AppendLine(ws + objectMark + separator + name); }
 
-        public void WriteEndObject(string ws, string name) { buffer.AppendLine(ws + es + rs + name); }
+        public void WriteEndObject(string ws, string name) { buffer.AppendLine(ws + endMark + separator + name); }
 
         /// <summary>
         /// Zero, false, MinValue, empty and null values are never written. Readers return those
         /// same defaults when a field is missing, so the round trip is unchanged.
         /// </summary>
-        public void WriteField(string ws, string name, byte value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, byte value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, short value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, short value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, int value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, int value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, long value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, long value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, sbyte value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, sbyte value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, ushort value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, ushort value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, uint value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, uint value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, ulong value) { if (value != 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, ulong value) { if (value != 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
         /// <summary>
         /// Written with the current culture's separator; SkinReadItem.ReadFloat parses with the
         /// current culture too, so files move safely only between machines with the same separator.
         /// </summary>
-        public void WriteField(string ws, string name, float value) { if (value > 0 || value < 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, float value) { if (value > 0 || value < 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, double value) { if (value > 0 || value < 0) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, double value) { if (value > 0 || value < 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, bool value) { if (value == true)/*пишем только true*/buffer.AppendLine(ws + fs + rs + name + ts + value.ToString()); }
+        public void WriteField(string ws, string name, bool value) { if (value == true)/*пишем только true*/buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString()); }
 
-        public void WriteField(string ws, string name, DateTime value) { if (value != DateTime.MinValue) buffer.AppendLine(ws + fs + rs + name + ts + value.ToString("dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)); }
+        public void WriteField(string ws, string name, DateTime value) { if (value != DateTime.MinValue) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + value.ToString("dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)); }
 
-        public void WriteField(string ws, string name, string value) { if (!String.IsNullOrEmpty(value)) buffer.AppendLine(ws + fs + rs + name + ts + String1310Encode(value)); }
+        public void WriteField(string ws, string name, string value) { if (!String.IsNullOrEmpty(value)) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + String1310Encode(value)); }
 
-        public void WriteField(string ws, string name, byte[] value) { if (value != null && value.Length > 0) buffer.AppendLine(ws + fs + rs + name + ts + Convert.ToBase64String(value)); }
+        public void WriteField(string ws, string name, byte[] value) { if (value != null && value.Length > 0) buffer.AppendLine(ws + fieldMark + separator + name + valueMark + Convert.ToBase64String(value)); }
 
         public override string ToString()
         {

@@ -11,7 +11,7 @@ namespace UI
     /// </summary>
     public struct TreeIOItem
     {
-        private const char R = '.';
+        private const char NAME_SEPARATOR = '.';
         public const char OBJECT = 'O';
         public const char PROP = 'P';
         public const char END = 'E';
@@ -193,7 +193,7 @@ namespace UI
             if (String.IsNullOrEmpty(Data))
             {
                 Data = Mode.ToString();
-                Data += R + Name;
+                Data += NAME_SEPARATOR + Name;
 
                 if (!String.IsNullOrEmpty(PropID))
                     Data += ID + PropID;
@@ -219,7 +219,7 @@ namespace UI
 
         public override string ToString()
         {
-            return Mode + R.ToString() + Name;
+            return Mode + NAME_SEPARATOR.ToString() + Name;
         }
     }
 
@@ -254,7 +254,7 @@ namespace UI
             useBin = true;
             ms = new MemoryStream();
             bw = new System.IO.BinaryWriter(ms);
-            bw.Write((int)0);
+            bw.Write(0);
         }
 
         /// <summary>
@@ -268,8 +268,7 @@ namespace UI
             // пишем количество объектов
             bw.Write(saveCount);
 
-            byte[] b = WelleRia.Utils.Compress(ms.ToArray(), 1);
-            return b;
+            return WelleRia.Utils.Compress(ms.ToArray(), 1);
         }
 
         public void Dispose()

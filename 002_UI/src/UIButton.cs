@@ -30,7 +30,7 @@ namespace UI
         public Color HLColor = UIConst.HLColor;
 
         bool showFrame;
-        int szd = 3;
+        int sizeDelta = 3;
 
         /// <summary>
         /// Builds the disabled icon with one GetPixel/SetPixel call per pixel, so it runs once when
@@ -40,21 +40,21 @@ namespace UI
         private Bitmap toGrayScale(Image img)
         {
             // Copying into a Bitmap lets GetPixel work on any Image subtype.
-            Bitmap b = new Bitmap(img);
-            Bitmap b2 = new Bitmap(b.Width, b.Height);
-            for (int x = 0; x < b.Width; x++)
+            Bitmap source = new Bitmap(img);
+            Bitmap gray = new Bitmap(source.Width, source.Height);
+            for (int x = 0; x < source.Width; x++)
             {
-                for (int y = 0; y < b.Height; y++)
+                for (int y = 0; y < source.Height; y++)
                 {
-                    Color c = b.GetPixel(x, y);
+                    Color c = source.GetPixel(x, y);
                     int r = (int)(c.R * .3 + c.G * .59 + c.B * .11);
                     byte alpha = (byte)(c.A - 100 < 0 ? 0 : c.A - 100);
                     Color nc = Color.FromArgb(alpha, r, r, r);
-                    b2.SetPixel(x, y, nc);
+                    gray.SetPixel(x, y, nc);
                 }
             }
-            b.Dispose();
-            return b2;
+            source.Dispose();
+            return gray;
         }
 
         [System.ComponentModel.Browsable(true)]
@@ -152,7 +152,7 @@ namespace UI
         LinearGradientBrush brushBGNormalF;
         LinearGradientBrush brushBorderNormal;
         Pen penBorderNormal;
-        LinearGradientBrush brushBGAClick;
+        LinearGradientBrush brushBGAfterClick;
         LinearGradientBrush brushBGDown;
         LinearGradientBrush brushBorderDown;
         Pen penBorderDown;
@@ -176,7 +176,7 @@ namespace UI
             base.OnMouseEnter(e);
             // Entering resets the after-click look, so a fresh hover draws the highlight, not the
             // clicked gradient.
-            aClick = false;
+            afterClick = false;
             hover = true;
             // Forcing a synchronous repaint here clears ghosting left by double buffering; a plain
             // Invalidate alone left trails.
@@ -187,7 +187,7 @@ namespace UI
         protected override void OnMouseLeave(EventArgs e)
         {
             base.OnMouseLeave(e);
-            aClick = false;
+            afterClick = false;
             hover = false;
             // Leaving while pressed cancels the pressed look, so dragging out and releasing
             // elsewhere leaves the button normal.
@@ -202,7 +202,7 @@ namespace UI
             // Only the left button presses and clicks; other buttons leave the state unchanged.
             if (e.Button == MouseButtons.Left)
             {
-                aClick = true;
+                afterClick = true;
                 down = true;
                 Refresh();
                 Update();
@@ -212,13 +212,13 @@ namespace UI
                 base.OnClick(e);
             }
         }
-        bool aClick;
+        bool afterClick;
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
             // Also set on any release, so after a press the normal look uses the clicked gradient
             // until the mouse leaves or re-enters.
-            aClick = true;
+            afterClick = true;
             down = false;
             hover = true;
             Invalidate();
@@ -262,8 +262,7 @@ namespace UI
         {
             if (this.Region != null)
             {
-                Region rg = this.Region;
-                rg.Dispose();//释放原region
+                this.Region.Dispose();//释放原region
             }
             this.Region = new Region(GR.GetRoundedRect(ClientRectangle, roundRad));//重新设定不规则形状
         }
@@ -286,8 +285,8 @@ namespace UI
                 brushBGNormal.Dispose();
             if (brushBGNormalF != null)
                 brushBGNormalF.Dispose();
-            if (brushBGAClick != null)
-                brushBGAClick.Dispose();
+            if (brushBGAfterClick != null)
+                brushBGAfterClick.Dispose();
             if (brushBorderNormal != null)
                 brushBorderNormal.Dispose();
             if (penBorderNormal != null)
@@ -313,7 +312,7 @@ namespace UI
                 LinearGradientMode.ForwardDiagonal);
 
             penBorderNormal = new Pen(brushBorderNormal, 1);
-            brushBGAClick = new LinearGradientBrush(
+            brushBGAfterClick = new LinearGradientBrush(
 ClientRectangle,
 UIConst.MainColorLight80,
 UIConst.MainColorLight10,
@@ -402,10 +401,10 @@ LinearGradientMode.Vertical);
         {
             g.CompositingQuality = CompositingQuality.HighQuality;
             g.SmoothingMode = SmoothingMode.HighQuality;
-            // The fill is inset by 1 px and shrunk by szd (3), leaving room for the outer 1 px
-            // frame drawn at 0,0 with Width-1 and Height-1.
-            GR.FillRoundRectangle(g, aClick ? brushBGAClick : Focused && DrawFocus ? brushBGNormalF : brushBGNormal, 1, 1, Width - szd, Height - szd, roundRad);
-            GR.DrawRoundRectangle(g, penBorderNormal, 1, 1, Width - szd, Height - szd, roundRad);
+            // The fill is inset by 1 px and shrunk by sizeDelta (3), leaving room for the outer
+            // 1 px frame drawn at 0,0 with Width-1 and Height-1.
+            GR.FillRoundRectangle(g, afterClick ? brushBGAfterClick : Focused && DrawFocus ? brushBGNormalF : brushBGNormal, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
+            GR.DrawRoundRectangle(g, penBorderNormal, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
             // Frame priority: NeedClick's error pen wins over ShowFrame's FramePen, which wins
             // over the default dark pen.
             GR.DrawRoundRectangle(g, needClick ? UIConst.ErrorPen : ShowFrame ? FramePen : UIConst.MainPenDark20, 0, 0, Width - 1, Height - 1, roundRad);
@@ -415,16 +414,16 @@ LinearGradientMode.Vertical);
         {
             g.CompositingQuality = CompositingQuality.HighQuality;
             g.SmoothingMode = SmoothingMode.HighQuality;
-            GR.FillRoundRectangle(g, brushBGDown, 1, 1, Width - szd, Height - szd, roundRad);
-            GR.DrawRoundRectangle(g, penBorderDown, 1, 1, Width - szd, Height - szd, roundRad);
+            GR.FillRoundRectangle(g, brushBGDown, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
+            GR.DrawRoundRectangle(g, penBorderDown, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
             GR.DrawRoundRectangle(g, needClick ? UIConst.ErrorPen : ShowFrame ? FramePen : UIConst.MainPenDark20, 0, 0, Width - 1, Height - 1, roundRad);
         }
         private void drawUp(Graphics g)
         {
             g.CompositingQuality = CompositingQuality.HighQuality;
             g.SmoothingMode = SmoothingMode.HighQuality;
-            GR.FillRoundRectangle(g, brushBGUp, 1, 1, Width - szd, Height - szd, roundRad);
-            GR.DrawRoundRectangle(g, penBorderUp, 1, 1, Width - szd, Height - szd, roundRad);
+            GR.FillRoundRectangle(g, brushBGUp, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
+            GR.DrawRoundRectangle(g, penBorderUp, 1, 1, Width - sizeDelta, Height - sizeDelta, roundRad);
             GR.DrawRoundRectangle(g, needClick ? UIConst.ErrorPen : ShowFrame ? FramePen : UIConst.MainPenDark20, 0, 0, Width - 1, Height - 1, roundRad);
         }
         protected override void OnPaint(PaintEventArgs e)

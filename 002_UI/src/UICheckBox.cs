@@ -7,7 +7,7 @@ namespace UI
 {
     public class UICheckBox : UIControl
     {
-        private bool checked1;
+        private bool isChecked;
 
         [Browsable(true), Category("Appearance")]
         public Image YesImage { get; set; }
@@ -31,11 +31,11 @@ namespace UI
 
         public bool Checked
         {
-            get => checked1;
+            get => isChecked;
 
             set
             {
-                checked1 = value;
+                isChecked = value;
                 Invalidate();
             }
         }
@@ -66,7 +66,7 @@ namespace UI
         public void PerformClick()
         {
             // Only this path fires the callbacks; assigning Checked directly just repaints.
-            Checked = !checked1;
+            Checked = !isChecked;
             OnCheckChanged?.Invoke();
             OnCheckBoxChanged?.Invoke(this);
         }

@@ -9,7 +9,7 @@ namespace UI
 {
     public class UIComboBox : UIControl
     {
-        private UIButton skinButton1 = new UIButton();
+        private UIButton dropButton = new UIButton();
         private UITextBox valueEdit = new UITextBox();
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace UI
 
             set
             {
-                if (Nodes.Count > 0 && Nodes.Count > 0)
+                if (Nodes.Count > 0)
                 {
                     for(int i=0;i<Nodes.Count;i++)
                     {
@@ -172,7 +172,7 @@ namespace UI
         {
             get
             {
-                return Width - skinButton1.Width - 4;
+                return Width - dropButton.Width - 4;
             }
         }
 
@@ -196,28 +196,28 @@ namespace UI
         {
             Width = 120;
             Height = 23;            
-            skinButton1.Anchor = AnchorStyles.Top | AnchorStyles.Right;                          //Устанавливаем свойства кнопки комбобокса
-            skinButton1.Font = new Font("Wingdings 3", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(2)));
+            dropButton.Anchor = AnchorStyles.Top | AnchorStyles.Right;                          //Устанавливаем свойства кнопки комбобокса
+            dropButton.Font = new Font("Wingdings 3", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(2)));
             using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(iconData)))
             {
                 ms.Position = 0;
                 //Загружаем иконку на кнопку
                 // A copy, since an image read from a stream needs that stream for its whole life.
                 using (Image img = Image.FromStream(ms))
-                    skinButton1.Icon = new Bitmap(img);
+                    dropButton.Icon = new Bitmap(img);
             }
-            skinButton1.IconX = 0; skinButton1.IconY = 0;
-            skinButton1.Size = new Size(19, 19);
-            skinButton1.Location = new Point(Width - skinButton1.Width - 2, 2);
-            skinButton1.Name = "skinButton1";
-            skinButton1.NeedClick = false;
-            skinButton1.RoundRad = 3;
-            skinButton1.TabIndex = 1;
-            skinButton1.TextX = 0;
-            skinButton1.TextY = 0;
+            dropButton.IconX = 0; dropButton.IconY = 0;
+            dropButton.Size = new Size(19, 19);
+            dropButton.Location = new Point(Width - dropButton.Width - 2, 2);
+            dropButton.Name = "dropButton";
+            dropButton.NeedClick = false;
+            dropButton.RoundRad = 3;
+            dropButton.TabIndex = 1;
+            dropButton.TextX = 0;
+            dropButton.TextY = 0;
 
-            skinButton1.MouseDown += gButton1_Click;
-            Controls.Add(skinButton1);
+            dropButton.MouseDown += dropButton_MouseDown;
+            Controls.Add(dropButton);
 
             valueEdit.Visible = false;
 
@@ -232,7 +232,6 @@ namespace UI
         /// </summary>
         private void valueTextChanged(object sender, EventArgs e)
         {
-            String temp = valueEdit.Text;
         }
 
         public void Clear()
@@ -389,7 +388,7 @@ namespace UI
             base.OnMouseDown(e);
             if (ModifierKeys == Keys.Control)
             {
-                PropComboBox_DoubleClick(this, e);
+                UIComboBox_DoubleClick(this, e);
             }
             else if (e.Button == MouseButtons.Left && !ReadOnly)
             {
@@ -516,11 +515,11 @@ namespace UI
         /// <summary>
         /// Клик по кнопке выпадающего списка
         /// </summary>
-        private void gButton1_Click(object sender, EventArgs e)
+        private void dropButton_MouseDown(object sender, EventArgs e)
         {
             if (ModifierKeys == Keys.Control)
             {
-                PropComboBox_DoubleClick(this, e);
+                UIComboBox_DoubleClick(this, e);
             }
             else BoxClick();
         }
@@ -528,12 +527,12 @@ namespace UI
         private void InitializeComponent()
         {
             this.SuspendLayout();
-            this.DoubleClick += new System.EventHandler(this.PropComboBox_DoubleClick);
+            this.DoubleClick += new System.EventHandler(this.UIComboBox_DoubleClick);
             this.ResumeLayout(false);
 
         }
 
-        private void PropComboBox_DoubleClick(object sender, EventArgs e)
+        private void UIComboBox_DoubleClick(object sender, EventArgs e)
         {
 
         }

@@ -57,7 +57,7 @@ namespace UI
         /// </summary>
         public bool FirstShow = true;
 
-        bool firstShow = true;
+        bool justShown = true;
 
         public UITextBox findTextBox;
         public UIPanelBase findPanel;
@@ -222,7 +222,7 @@ namespace UI
         private char getChar(KeyEventArgs e)
         {
             var keyCode = e.KeyValue;
-            if ((!e.Shift) && (keyCode >= 65 && keyCode <= 90))
+            if ((!e.Shift) && (keyCode >= (int)Keys.A && keyCode <= (int)Keys.Z))
                 return (char)(keyCode + 32);
             return (char)keyCode;
         }
@@ -232,20 +232,20 @@ namespace UI
         /// only goes into expanded nodes. For example, an 8-character name at level 2 with
         /// RowIndent 16 gives 2*16+80 = 112.
         /// </summary>
-        private void checkOpenedNode(ref int n, UITreeNode n1)
+        private void checkOpenedNode(ref int maxWidth, UITreeNode parent)
         {
-            foreach (UITreeNode node in n1.Nodes)
+            foreach (UITreeNode node in parent.Nodes)
             {
                 var level = node.GetLevel(Tree); //Level
                 const int wordLengthWithIndent = 10;
                 int width = node.NodeName.Length * wordLengthWithIndent; //Длина 
                 int concreteLineWidth = level * Tree.RowIndent + width;
-                if (concreteLineWidth > n)
+                if (concreteLineWidth > maxWidth)
                 {
-                    n = concreteLineWidth;
+                    maxWidth = concreteLineWidth;
                 }
                 if (node.IsExpanded(Tree))
-                    checkOpenedNode(ref n, node);
+                    checkOpenedNode(ref maxWidth, node);
             }
         }
 
@@ -270,36 +270,36 @@ namespace UI
         /// <summary>
         /// Обработка клика по нодам
         /// </summary>
-        /// <param name="UITreeNode">Нода породнившая событие</param>
-        private void onNodeClick(UITreeNode UITreeNode)
+        /// <param name="node">Нода породнившая событие</param>
+        private void onNodeClick(UITreeNode node)
         {
             // In tree mode, clicking a folder toggles it open or closed; only leaves, or any node
             // when SelectList is set, are picked.
-            if (!SelectList && UITreeNode != null && UITreeNode.Nodes.Count > 0)
+            if (!SelectList && node != null && node.Nodes.Count > 0)
             {
-                UITreeNode.ChangeExpand(Tree);
+                node.ChangeExpand(Tree);
                 Tree.CalcAll();
             }
             else
             {
                 findTextBox.Text = "";
 
-                if (UITreeNode != null && CBox != null)
+                if (node != null && CBox != null)
                 {
                     if (CBox.OnCheck != null)
                     {
                         // A false result from OnCheck rejects the choice: the popup closes and the
                         // combo value stays as it was.
-                        if (!CBox.OnCheck(UITreeNode))
+                        if (!CBox.OnCheck(node))
                         {
                             Hide();
                             return;
                         }
                     }
 
-                    CBox.Node = UITreeNode;
+                    CBox.Node = node;
                     if (CBox.OnChange != null) CBox.OnChange();
-                    Tree.SelectedNode = UITreeNode;
+                    Tree.SelectedNode = node;
 
                     // The current size is saved on the combo, so the next drop can open at the
                     // size the user left it.
@@ -332,23 +332,23 @@ namespace UI
             // The popup stays open while the mouse is over the main form, allowing 25 px above and
             // below it, or over the popup itself; anywhere else hides it. ParentMainForm must be
             // set before the timer runs.
-            Point oldlocation = new Point(ParentMainForm.Left, ParentMainForm.Top);
+            Point mainFormLocation = new Point(ParentMainForm.Left, ParentMainForm.Top);
             Point location = Control.MousePosition;
             Point clientlocation = PointToClient(location);
             Rectangle rect = ClientRectangle;
-            if (!(location.X > oldlocation.X && location.X < oldlocation.X + ParentMainForm.Width &&
-                  location.Y > oldlocation.Y - 25 && location.Y < oldlocation.Y + ParentMainForm.Height + 25))
+            if (!(location.X > mainFormLocation.X && location.X < mainFormLocation.X + ParentMainForm.Width &&
+                  location.Y > mainFormLocation.Y - 25 && location.Y < mainFormLocation.Y + ParentMainForm.Height + 25))
             {
                 if (!rect.Contains(clientlocation))
                     Hide();
             }
 
             //Делаем так чтобы дерево сразу же было подсвечено при отображении
-            if (firstShow)
+            if (justShown)
             {
                 // This runs on the first tick after each show, bringing the popup to the front so
                 // the tree is drawn highlighted.
-                firstShow = false;
+                justShown = false;
                 BringToFront();
                 Invalidate();
             }
@@ -391,10 +391,10 @@ namespace UI
             }
             else if (m.Msg == 0x0202 || m.Msg == 0x0204)
             {
-                Point oldlocation = new Point(Left, Top);
+                Point formLocation = new Point(Left, Top);
                 Point location = Control.MousePosition;
-                if (!(location.X > oldlocation.X && location.X < oldlocation.X + Width &&
-                      location.Y > oldlocation.Y - 25 && location.Y < oldlocation.Y + Height + 25))
+                if (!(location.X > formLocation.X && location.X < formLocation.X + Width &&
+                      location.Y > formLocation.Y - 25 && location.Y < formLocation.Y + Height + 25))
                 {
                     Hide();
                 }
@@ -417,7 +417,7 @@ namespace UI
                 // The filter and the timer are active only while the popup is shown, so hidden
                 // popups do not cut into input.
                 Application.AddMessageFilter(this);
-                firstShow = true;
+                justShown = true;
                 checktimer.Enabled = true;
             }
             else

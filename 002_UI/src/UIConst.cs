@@ -377,7 +377,7 @@ namespace UI
       //---------------------------------------------------------------------------
       public static Color AddPro(this Color c, int value)
       {
-         return Color.FromArgb(c.A + value, (int)c.R, (int)c.G, (int)c.B);
+         return Color.FromArgb(c.A + value, c.R, c.G, c.B);
       }
       //---------------------------------------------------------------------------
       public static Color Add(this Color c, int value)

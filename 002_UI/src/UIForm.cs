@@ -309,7 +309,7 @@ namespace UI{
                 closeBut.ForeColor = Color.LightGray;
                 closeBut.HLColor = Color.FromArgb(190, 250, 20,20);
                 // Close() runs first and raises Closed itself; OnCloseByButton fires last.
-                closeBut.Click += (object b, EventArgs c) => {
+                closeBut.Click += (object sender, EventArgs e) => {
                     this.Close();
                     if (OnCloseByButton != null) OnCloseByButton();
             };
@@ -347,7 +347,7 @@ namespace UI{
                 maxBut.RoundRad=3;
                 maxBut.HLColor = Color.FromArgb(190, 255, 160, 20);
                 maxBut.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-                maxBut.Click += (object b, EventArgs c) => {
+                maxBut.Click += (object sender, EventArgs e) => {
                     if (WindowState==FormWindowState.Maximized) WindowState = FormWindowState.Normal;
                     else{
                         // MaximizedBounds is set to the working area so the borderless window does
@@ -387,7 +387,7 @@ namespace UI{
                 hideBut.ForeColor = Color.LightGray;
                 hideBut.HLColor=Color.FromArgb(190, 25, 180, 20);
                 hideBut.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-                hideBut.Click += (object b, EventArgs c) => {
+                hideBut.Click += (object sender, EventArgs e) => {
                     // Saved before minimizing so onRestoreTimer can tell whether to return to the
                     // maximized state.
                     restoreRect = this.ClientRectangle;
@@ -579,7 +579,7 @@ namespace UI{
                     // Screen coordinates are signed 16-bit halves of LParam; the short casts keep
                     // negative values on multi-monitor setups.
                     int ptx = (short)(m.LParam.ToInt64() & 0xffff);
-                    int pty = (short)((m.LParam.ToInt64() & ((Int64)0xffff0000))>>16);
+                    int pty = (short)((m.LParam.ToInt64() & 0xffff0000)>>16);
                     Point p=PointToClient(new Point(ptx, pty));
                     Size clSz=ClientSize;
                     // Checks run in priority order: the 16 pixel bottom corner beats the 6 pixel

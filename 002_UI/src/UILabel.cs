@@ -70,8 +70,7 @@ namespace UI{
                     // A temporary Graphics is needed to measure; it is disposed right after, and
                     // this path pads by 4 pixels instead of 2.
                     System.Drawing.Graphics gfx = CreateGraphics();
-                    int wt=(int)gfx.MeasureString(this.Text, this.Font).Width+4;
-                    this.Width=wt;
+                    this.Width=(int)gfx.MeasureString(this.Text, this.Font).Width+4;
                     gfx.Dispose();
                 }
             }
@@ -85,7 +84,7 @@ namespace UI{
         }
         public System.Drawing.Text.TextRenderingHint textRenderType = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
         private StringFormat sf = new StringFormat();
-        private System.Drawing.ContentAlignment al = System.Drawing.ContentAlignment.TopLeft;
+        private System.Drawing.ContentAlignment textAlign = System.Drawing.ContentAlignment.TopLeft;
         private IContainer components;
         
         public UILabel():base(){
@@ -133,10 +132,10 @@ namespace UI{
         [Browsable(true)]
         [Category("Appearance")]
         public System.Drawing.ContentAlignment TextAlign{
-            get { return al; }
+            get { return textAlign; }
             set
             {
-                al = value;
+                textAlign = value;
                 onTextAlignChanged();
                 Refresh();
             }
@@ -146,7 +145,7 @@ namespace UI{
         /// (LineAlignment) StringFormat settings.
         /// </summary>
         private void onTextAlignChanged(){
-                switch (al){
+                switch (textAlign){
                     case System.Drawing.ContentAlignment.BottomCenter:
                         sf.Alignment = StringAlignment.Center;
                         sf.LineAlignment = StringAlignment.Far;
@@ -201,19 +200,19 @@ namespace UI{
             
             // The text box is shifted by PosX/PosY, moved 2 pixels down and shortened by 4;
             // right-aligned text is moved 2 pixels left so it does not touch the edge.
-            Rectangle r2;
+            Rectangle textRect;
             //------ PosX
             if (TextAlign == ContentAlignment.MiddleRight || TextAlign == ContentAlignment.TopRight ||TextAlign == ContentAlignment.BottomRight)
-                r2 = new Rectangle(ClientRectangle.X + PosX - 2, ClientRectangle.Y + PosY + 2, ClientRectangle.Width + 2, ClientRectangle.Height - 4);
+                textRect = new Rectangle(ClientRectangle.X + PosX - 2, ClientRectangle.Y + PosY + 2, ClientRectangle.Width + 2, ClientRectangle.Height - 4);
             else
-                r2 = new Rectangle(ClientRectangle.X + PosX, ClientRectangle.Y + PosY + 2, ClientRectangle.Width + 2, ClientRectangle.Height - 4);
+                textRect = new Rectangle(ClientRectangle.X + PosX, ClientRectangle.Y + PosY + 2, ClientRectangle.Width + 2, ClientRectangle.Height - 4);
 
             if (Enabled){
-                e.Graphics.DrawString(Text, Font, fontBrush, r2, sf);
+                e.Graphics.DrawString(Text, Font, fontBrush, textRect, sf);
             }
             else{
                 // Disabled labels ignore ForeColor and use the dark theme text brush.
-                e.Graphics.DrawString(Text, Font, UIConst.TextBrushDark100, r2, sf);
+                e.Graphics.DrawString(Text, Font, UIConst.TextBrushDark100, textRect, sf);
             }
             
             if(useBorder){

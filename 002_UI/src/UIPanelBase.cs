@@ -167,8 +167,8 @@ namespace UI
 			{
 				// The grid has one 1x1 dot for each whole GRID_STEP cell. For example, a height of
 				// 100 with a step of 20 gives 5 rows at y = 0, 20, 40, 60 and 80.
-				int rowS = (int)((float)Height / GR.GRID_STEP);
-				int colS = (int)((float)Width / GR.GRID_STEP);
+				int rowS = Height / GR.GRID_STEP;
+				int colS = Width / GR.GRID_STEP;
 				for (int r = 0; r < rowS; r++)
 				{
 					for (int c = 0; c < colS; c++)

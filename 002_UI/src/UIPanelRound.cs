@@ -248,8 +248,7 @@ namespace UI
 			// leaked on every resize.
 			if (Region != null)
 			{
-				Region r = Region;
-				r.Dispose();
+				Region.Dispose();
 			}
 			// The window is clipped to the rounded rectangle, so the corners outside the radius
 			// become transparent to the parent and to mouse hits.
@@ -262,8 +261,7 @@ namespace UI
 			// is growing. OnResizeEnd rebuilds it.
 			if (this.Region != null)
 			{
-				Region r = Region;
-				r.Dispose();
+				Region.Dispose();
 				Region = null;
 			}
 		}

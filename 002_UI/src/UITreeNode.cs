@@ -448,12 +448,12 @@ namespace UI
         {
             get
             {
-                bool b = false;
+                bool hasFolder = false;
                 foreach (UITreeNode item in Nodes)
                 {
-                    if (item.IsFolder) b = true;
+                    if (item.IsFolder) hasFolder = true;
                 }
-                if (b)
+                if (hasFolder)
                 {
                     List<UITreeNode> res = new List<UITreeNode>();
                     getNodes(this, res);
@@ -1282,16 +1282,16 @@ namespace UI
             try
             {
                 if (tr == null) return;
-                int nDrv = 0;
+                int drawNum = 0;
 
                 for (int i = 0; i < treeList.Count; i++)
                 {
-                    if (treeList[i].Tree == tr) nDrv = treeList[i].NodeDrawNum;
+                    if (treeList[i].Tree == tr) drawNum = treeList[i].NodeDrawNum;
                 }
 
                 // Row top is scroll offset plus row number times row height plus a 5-pixel margin.
                 // Example: ScrollDelta -40, row 3, RowHeight 20 gives -40 + 60 + 5 = 25.
-                int y = tr.ScrollDelta + nDrv * tr.RowHeight + (2) + (int)(3);
+                int y = tr.ScrollDelta + drawNum * tr.RowHeight + 5;
                 int lev = GetLevel(tr);
                 // A negative level, the root without UseMainNode, is drawn at x 0.
                 int x = tr.RowIndent * (lev < 0 ? 0 : lev);
@@ -1302,27 +1302,27 @@ namespace UI
                 if (tr.ShowPlusMinus && tr.PlusImage != null && tr.MinusImage != null && !MainNode) xPlus = tr.PlusImage.Width;
                 if (tr.SelectedNode == this)
                 {
-                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - (2);
+                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - 2;
                     if (tr.HasScroll) w0 = tr.Width - tr.RowLeft - tr.RowRight - tr.scrollWidth - 3;
                     System.Drawing.Rectangle r0 = new System.Drawing.Rectangle(tr.RowLeft, y, w0, tr.RowHeight - 1);
                     var node = this;
                     for (; node.Parent != null; node = node.Parent) { }
                     
-                    UITree foctree = null;
+                    UITree focusedTree = null;
                     if (treeList != null)
                     {
                         foreach (var item in treeList)
                         {
                             if (item.Tree.Focused)
                             {
-                                foctree = item.Tree;
+                                focusedTree = item.Tree;
                                 break;
                             }
                         }
                     }
                     // The selection is drawn lighter or darker depending on whether any tree
                     // showing this node has focus.
-                    if (foctree != null && foctree.Focused)
+                    if (focusedTree != null && focusedTree.Focused)
                         GR.FillRoundRectangle(g, MainBrushLight80, r0, 3);
                     else
                         GR.FillRoundRectangle(g, MainBrushLight60, r0, 3);
@@ -1339,7 +1339,7 @@ namespace UI
                             {
                                 // Connector from the selected parent. The vertical line stops at
                                 // mid-row on the last child, so the last row ends in an elbow.
-                                int xx = tr.RowIndent * Parent.GetLevel(tr) + xPlus / (2);
+                                int xx = tr.RowIndent * Parent.GetLevel(tr) + xPlus / 2;
                                 g.DrawLine(p, Index < Parent.Nodes.Count - 1 ? new System.Drawing.Point(xx, y + tr.RowHeight) : new System.Drawing.Point(xx, yH), new System.Drawing.Point(xx, y));
                                 g.DrawLine(p, new System.Drawing.Point(xx, yH), new System.Drawing.Point(x, yH));
                             }
@@ -1359,12 +1359,12 @@ namespace UI
                                 }
                                 if (n != null)
                                 {
-                                    int xx = tr.RowIndent * n.GetLevel(tr) + xPlus / (2);
+                                    int xx = tr.RowIndent * n.GetLevel(tr) + xPlus / 2;
                                     g.DrawLine(p, new System.Drawing.Point(xx, y + tr.RowHeight), new System.Drawing.Point(xx, y));
                                 }
                                 if (tr.SelectedNode == this)
                                 {
-                                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - (2);
+                                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - 2;
                                     if (tr.HasScroll) w0 = tr.Width - tr.RowLeft - tr.RowRight - tr.scrollWidth - 3;
                                     System.Drawing.Rectangle r0 = new System.Drawing.Rectangle(tr.RowLeft, y, w0, tr.RowHeight - 1);
                                     GR.FillRoundRectangle(g, MainBrushLight30, r0, 3);
@@ -1378,9 +1378,9 @@ namespace UI
                         {
                             if (tr.SelectedNode == Parent)
                             {
-                                int xx = tr.RowIndent * Parent.GetLevel(tr) + xPlus / (2);
+                                int xx = tr.RowIndent * Parent.GetLevel(tr) + xPlus / 2;
                                 g.DrawLine(p, Index < Parent.Nodes.Count - 1 ? new System.Drawing.Point(xx, y + tr.RowHeight) : new System.Drawing.Point(xx, yH), new System.Drawing.Point(xx, y));
-                                g.DrawLine(p, new System.Drawing.Point(xx, yH), new System.Drawing.Point(x + xPlus * (2) / (3), yH));
+                                g.DrawLine(p, new System.Drawing.Point(xx, yH), new System.Drawing.Point(x + xPlus * 2 / 3, yH));
                             }
                             else
                             {
@@ -1395,12 +1395,12 @@ namespace UI
                                 }
                                 if (n != null)
                                 {
-                                    int xx = tr.RowIndent * n.GetLevel(tr) + xPlus / (2);
+                                    int xx = tr.RowIndent * n.GetLevel(tr) + xPlus / 2;
                                     g.DrawLine(p, new System.Drawing.Point(xx, y + tr.RowHeight), new System.Drawing.Point(xx, y));
                                 }
                                 if (tr.SelectedNode == this)
                                 {
-                                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - (2);
+                                    int w0 = tr.Width - tr.RowLeft - tr.RowRight - 2;
                                     if (tr.HasScroll) w0 = tr.Width - tr.RowLeft - tr.RowRight - tr.scrollWidth - 3;
                                     System.Drawing.Rectangle r0 = new System.Drawing.Rectangle(tr.RowLeft, y, w0, tr.RowHeight - 1);
                                     GR.FillRoundRectangle(g, MainBrushLight40, r0, 3);
@@ -1413,7 +1413,7 @@ namespace UI
                     if ((Nodes.Count > 0 && visibleNodesCount > 0) || tr.ShowPlusMinusAllways)
                     {
                         // The box is centered on a 7-pixel offset above mid-row.
-                        System.Drawing.Rectangle r = new System.Drawing.Rectangle(x, yH - (7), tr.PlusImage.Width, tr.PlusImage.Height);
+                        System.Drawing.Rectangle r = new System.Drawing.Rectangle(x, yH - 7, tr.PlusImage.Width, tr.PlusImage.Height);
                         g.DrawImage(IsExpandedInTree(tr) ? tr.MinusImage : tr.PlusImage, r);
                     }
                 }
@@ -1421,7 +1421,7 @@ namespace UI
                 {
                     if (tr.SelectedNode == this)
                     {
-                        int w0 = tr.Width - tr.RowLeft - tr.RowRight - (2);
+                        int w0 = tr.Width - tr.RowLeft - tr.RowRight - 2;
                         if (tr.HasScroll) w0 = tr.Width - tr.RowLeft - tr.RowRight - tr.scrollWidth - 3;
                         System.Drawing.Rectangle r0 = new System.Drawing.Rectangle(tr.RowLeft, y, w0, tr.RowHeight - 1);
                         GR.FillRoundRectangle(g, MainBrushLight40, r0, 3);
@@ -1446,7 +1446,7 @@ namespace UI
                 // An index outside the image list skips the icon and its width.
                 if (tr.IconList != null && ImageIndex > -1 && ImageIndex < tr.IconList.Images.Count)
                 {
-                    int yImg = (tr.RowHeight - tr.IconList.ImageSize.Width) / (2);
+                    int yImg = (tr.RowHeight - tr.IconList.ImageSize.Width) / 2;
                     if (OnDrawIcon != null)
                         OnDrawIcon(this);
                     else
@@ -1684,39 +1684,39 @@ namespace UI
         /// </summary>
         public void SaveProps(TreeSaver ts)
         {
-            if (NodeID != 0) ts.Write(new TreeIOItem() { Name = tagID, Value = NodeID.ToString(), Mode = 'P' });
-            if (!string.IsNullOrEmpty(nodeName)) ts.Write(new TreeIOItem() { Name = tagName, Value = nodeName, Mode = 'P' });
-            if (!string.IsNullOrEmpty(nodeInfo)) ts.Write(new TreeIOItem() { Name = tagInfo, Value = NodeInfo, Mode = 'P' });
-            if (NodeType != 0) ts.Write(new TreeIOItem() { Name = tagType, Value = NodeType.ToString(), Mode = 'P' });
-            if (!string.IsNullOrEmpty(NodeTextData)) ts.Write(new TreeIOItem() { Name = tagTextData, Value = NodeTextData, Mode = 'P' });
-            if (!string.IsNullOrEmpty(NodeListData)) ts.Write(new TreeIOItem() { Name = tagListData, Value = NodeListData, Mode = 'P' });
-            if (!string.IsNullOrEmpty(NodeCheckData)) ts.Write(new TreeIOItem() { Name = tagCheckData, Value = NodeCheckData, Mode = 'P' });
+            if (NodeID != 0) ts.Write(new TreeIOItem() { Name = tagID, Value = NodeID.ToString(), Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(nodeName)) ts.Write(new TreeIOItem() { Name = tagName, Value = nodeName, Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(nodeInfo)) ts.Write(new TreeIOItem() { Name = tagInfo, Value = NodeInfo, Mode = TreeIOItem.PROP });
+            if (NodeType != 0) ts.Write(new TreeIOItem() { Name = tagType, Value = NodeType.ToString(), Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(NodeTextData)) ts.Write(new TreeIOItem() { Name = tagTextData, Value = NodeTextData, Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(NodeListData)) ts.Write(new TreeIOItem() { Name = tagListData, Value = NodeListData, Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(NodeCheckData)) ts.Write(new TreeIOItem() { Name = tagCheckData, Value = NodeCheckData, Mode = TreeIOItem.PROP });
             // Enabled defaults to true, so it is written only when false.
-            if (!Enabled) ts.Write(new TreeIOItem() { Name = tagEnabled, Value = Enabled.ToString(), Mode = 'P' });
-            if (IsFolder) ts.Write(new TreeIOItem() { Name = tagFolder, Value = IsFolder.ToString(), Mode = 'P' });
-            if (IsObject) ts.Write(new TreeIOItem() { Name = tagObject, Value = IsObject.ToString(), Mode = 'P' });
-            if (Checked) ts.Write(new TreeIOItem() { Name = tagChecked, Value = Checked.ToString(), Mode = 'P' });
-            if (Binding) ts.Write(new TreeIOItem() { Name = tagBinding, Value = Binding.ToString(), Mode = 'P' });
-            if (ListType != EListType.None) ts.Write(new TreeIOItem() { Name = tagListType, Value = ListType.ToString(), Mode = 'P' });
-            if (ValueType != EValueType.None) ts.Write(new TreeIOItem() { Name = tagValueType, Value = ValueType.ToString(), Mode = 'P' });
-            if (!string.IsNullOrEmpty(Value)) ts.Write(new TreeIOItem() { Name = tagValue, Value = Value, Mode = 'P' });
-            if (ValueID != 0) ts.Write(new TreeIOItem() { Name = tagValueID, Value = ValueID.ToString(), Mode = 'P' });
-            if (!string.IsNullOrEmpty(KeyValue)) ts.Write(new TreeIOItem() { Name = tagKeyValue, Value = KeyValue, Mode = 'P' });
-            if (KeyValueID != 0) ts.Write(new TreeIOItem() { Name = tagKeyValueID, Value = KeyValueID.ToString(), Mode = 'P' });
-            if (KeyID != 0) ts.Write(new TreeIOItem() { Name = tagKeyID, Value = KeyID.ToString(), Mode = 'P' });
-            if (KeyTyp != 0) ts.Write(new TreeIOItem() { Name = tagKeyTyp, Value = KeyTyp.ToString(), Mode = 'P' });
-            if (Typ != 0) ts.Write(new TreeIOItem() { Name = tagTyp, Value = Typ.ToString(), Mode = 'P' });
-            if (TypID != 0) ts.Write(new TreeIOItem() { Name = tagTypID, Value = TypID.ToString(), Mode = 'P' });
-            if (!string.IsNullOrEmpty(TableName)) ts.Write(new TreeIOItem() { Name = tagTableName, Value = TableName, Mode = 'P' });
-            if (ClientSrc) ts.Write(new TreeIOItem() { Name = tagClientSrc, Value = ClientSrc.ToString(), Mode = 'P' });
-            if (ServerSrc) ts.Write(new TreeIOItem() { Name = tagServerSrc, Value = ServerSrc.ToString(), Mode = 'P' });
-            if (NumID != 0) ts.Write(new TreeIOItem() { Name = tagNumID, Value = NumID.ToString(), Mode = 'P' });
-            if (ClassID != 0) ts.Write(new TreeIOItem() { Name = tagClassID, Value = ClassID.ToString(), Mode = 'P' });
-            if (EnumID != 0) ts.Write(new TreeIOItem() { Name = tagEnumID, Value = EnumID.ToString(), Mode = 'P' });
-            if (ItemID != 0) ts.Write(new TreeIOItem() { Name = tagItemID, Value = ItemID.ToString(), Mode = 'P' });
-            if (IDAsEnum) ts.Write(new TreeIOItem() { Name = tagIDAsEnum, Value = IDAsEnum.ToString(), Mode = 'P' });
-            if (IsStatic) ts.Write(new TreeIOItem() { Name = tagStatic, Value = IsStatic.ToString(), Mode = 'P' });
-            if (IsDynamic) ts.Write(new TreeIOItem() { Name = tagDynamic, Value = IsDynamic.ToString(), Mode = 'P' });
+            if (!Enabled) ts.Write(new TreeIOItem() { Name = tagEnabled, Value = Enabled.ToString(), Mode = TreeIOItem.PROP });
+            if (IsFolder) ts.Write(new TreeIOItem() { Name = tagFolder, Value = IsFolder.ToString(), Mode = TreeIOItem.PROP });
+            if (IsObject) ts.Write(new TreeIOItem() { Name = tagObject, Value = IsObject.ToString(), Mode = TreeIOItem.PROP });
+            if (Checked) ts.Write(new TreeIOItem() { Name = tagChecked, Value = Checked.ToString(), Mode = TreeIOItem.PROP });
+            if (Binding) ts.Write(new TreeIOItem() { Name = tagBinding, Value = Binding.ToString(), Mode = TreeIOItem.PROP });
+            if (ListType != EListType.None) ts.Write(new TreeIOItem() { Name = tagListType, Value = ListType.ToString(), Mode = TreeIOItem.PROP });
+            if (ValueType != EValueType.None) ts.Write(new TreeIOItem() { Name = tagValueType, Value = ValueType.ToString(), Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(Value)) ts.Write(new TreeIOItem() { Name = tagValue, Value = Value, Mode = TreeIOItem.PROP });
+            if (ValueID != 0) ts.Write(new TreeIOItem() { Name = tagValueID, Value = ValueID.ToString(), Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(KeyValue)) ts.Write(new TreeIOItem() { Name = tagKeyValue, Value = KeyValue, Mode = TreeIOItem.PROP });
+            if (KeyValueID != 0) ts.Write(new TreeIOItem() { Name = tagKeyValueID, Value = KeyValueID.ToString(), Mode = TreeIOItem.PROP });
+            if (KeyID != 0) ts.Write(new TreeIOItem() { Name = tagKeyID, Value = KeyID.ToString(), Mode = TreeIOItem.PROP });
+            if (KeyTyp != 0) ts.Write(new TreeIOItem() { Name = tagKeyTyp, Value = KeyTyp.ToString(), Mode = TreeIOItem.PROP });
+            if (Typ != 0) ts.Write(new TreeIOItem() { Name = tagTyp, Value = Typ.ToString(), Mode = TreeIOItem.PROP });
+            if (TypID != 0) ts.Write(new TreeIOItem() { Name = tagTypID, Value = TypID.ToString(), Mode = TreeIOItem.PROP });
+            if (!string.IsNullOrEmpty(TableName)) ts.Write(new TreeIOItem() { Name = tagTableName, Value = TableName, Mode = TreeIOItem.PROP });
+            if (ClientSrc) ts.Write(new TreeIOItem() { Name = tagClientSrc, Value = ClientSrc.ToString(), Mode = TreeIOItem.PROP });
+            if (ServerSrc) ts.Write(new TreeIOItem() { Name = tagServerSrc, Value = ServerSrc.ToString(), Mode = TreeIOItem.PROP });
+            if (NumID != 0) ts.Write(new TreeIOItem() { Name = tagNumID, Value = NumID.ToString(), Mode = TreeIOItem.PROP });
+            if (ClassID != 0) ts.Write(new TreeIOItem() { Name = tagClassID, Value = ClassID.ToString(), Mode = TreeIOItem.PROP });
+            if (EnumID != 0) ts.Write(new TreeIOItem() { Name = tagEnumID, Value = EnumID.ToString(), Mode = TreeIOItem.PROP });
+            if (ItemID != 0) ts.Write(new TreeIOItem() { Name = tagItemID, Value = ItemID.ToString(), Mode = TreeIOItem.PROP });
+            if (IDAsEnum) ts.Write(new TreeIOItem() { Name = tagIDAsEnum, Value = IDAsEnum.ToString(), Mode = TreeIOItem.PROP });
+            if (IsStatic) ts.Write(new TreeIOItem() { Name = tagStatic, Value = IsStatic.ToString(), Mode = TreeIOItem.PROP });
+            if (IsDynamic) ts.Write(new TreeIOItem() { Name = tagDynamic, Value = IsDynamic.ToString(), Mode = TreeIOItem.PROP });
         }
 
 
@@ -1731,11 +1731,11 @@ namespace UI
                 var t = tl.Read();
                 switch (t.Mode)
                 {
-                    case 'E':
+                    case TreeIOItem.END:
                         return;
-                    case 'O':
+                    case TreeIOItem.OBJECT:
                         break;
-                    case 'P':
+                    case TreeIOItem.PROP:
                         switch (t.Name)
                         {
                             case tagID:
@@ -2107,7 +2107,7 @@ namespace UI
 
             // Expanded and Checked default to false when absent, matching Serialize, which writes
             // them only when true.
-            bool b = sr.ReadBool(tagExpanded);
+            bool expanded = sr.ReadBool(tagExpanded);
             res.Checked = sr.ReadBool(tagChecked);
 
             SkinReadItem r = sr.ReadObject(tagNodes);
@@ -2126,7 +2126,7 @@ namespace UI
             if (tree != null)
             {
                 tree.GetImageIndex(res);
-                if (b) res.Expand(tree);
+                if (expanded) res.Expand(tree);
                 else res.Collapse(tree);
 
             }
@@ -2169,8 +2169,7 @@ namespace UI
             {
                 var ws = "";
                 Serialize(sw, ws);
-                var str = sw.ToString();
-                return str;
+                return sw.ToString();
 
             }
         }

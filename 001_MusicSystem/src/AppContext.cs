@@ -81,7 +81,7 @@ namespace MusicSystem
       popupMenu.Items.Add(new ToolStripMenuItem("Options", null, onOptions));
       popupMenu.Items.Add(new ToolStripMenuItem("Exit", null, onExit));
 
-      popupMenu.Opening += delegate (object e, CancelEventArgs s)
+      popupMenu.Opening += delegate (object sender, CancelEventArgs e)
       {
         popupMenu.Items[0].Text = Tags.AppPopup.Modules;
         popupMenu.Items[1].Text = Tags.AppPopup.Options;
@@ -93,7 +93,7 @@ namespace MusicSystem
         ContextMenuStrip = popupMenu,
         Visible = true
       };
-      trayIcon.MouseDown += delegate (object e, MouseEventArgs s)
+      trayIcon.MouseDown += delegate (object sender, MouseEventArgs e)
       {
         popupMenu.Show(Control.MousePosition);
       };
@@ -123,7 +123,7 @@ namespace MusicSystem
       }
 
       checkUpdateTimer.Interval = 3600000; //1 hour
-      checkUpdateTimer.Elapsed += async delegate (object e, ElapsedEventArgs s)
+      checkUpdateTimer.Elapsed += async delegate (object sender, ElapsedEventArgs e)
       {
         hasUpdate = await Web.CheckUpdate();
         if (hasUpdate)
@@ -182,10 +182,10 @@ namespace MusicSystem
       if (!Directory.Exists(modulePath))
         Directory.CreateDirectory(modulePath);
 
-      List<string> FileNames = Directory.EnumerateFiles(modulePath, "*Module.dll").ToList().OrderByDescending(o => o).ToList();
+      List<string> fileNames = Directory.EnumerateFiles(modulePath, "*Module.dll").OrderByDescending(o => o).ToList();
 
       fileList.Clear();
-      foreach (string f in FileNames)
+      foreach (string f in fileNames)
       {
         var name = Path.GetFileNameWithoutExtension(f);
         if (name == "PlayerModule")
@@ -199,7 +199,7 @@ namespace MusicSystem
         }
       }
 
-      foreach (string f in FileNames)
+      foreach (string f in fileNames)
       {
         var name = Path.GetFileNameWithoutExtension(f);
         if (name != "PlayerModule")
@@ -262,10 +262,10 @@ namespace MusicSystem
     {
       if (fName != null)
       {
-        byte[] Key = File.ReadAllBytes(fName);
+        byte[] bytes = File.ReadAllBytes(fName);
         try
         {
-          Assembly.Load(Key);
+          Assembly.Load(bytes);
         }
         catch (Exception ex)
         {
@@ -278,11 +278,11 @@ namespace MusicSystem
     {
       if(fName != null)
       {
-        byte[] Key = File.ReadAllBytes(fName);
+        byte[] bytes = File.ReadAllBytes(fName);
         Assembly dll;
         try
         {
-          dll = Assembly.Load(Key);
+          dll = Assembly.Load(bytes);
         }
         catch (Exception ex)
         {

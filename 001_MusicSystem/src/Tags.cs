@@ -288,19 +288,19 @@ namespace MusicSystem
             if (File.Exists(fileName))
             {
                 var s = File.ReadAllLines(fileName);
-                string val;
+                string key;
                 foreach (var data in s)
                 {
                     if (data.Contains("="))
                     {
-                        val = data.Substring(0, data.IndexOf("="));
-                        string t = data.Substring(data.IndexOf("=") + 1);
+                        key = data.Substring(0, data.IndexOf("="));
+                        string text = data.Substring(data.IndexOf("=") + 1);
                         // "#10#13" is the escaped line break written by SaveToFile and SaveToData,
                         // so multi-line texts come back as multi-line.
-                        t = t.Replace("#10#13", Environment.NewLine);
-                        if (int.TryParse(val, out int id))
+                        text = text.Replace("#10#13", Environment.NewLine);
+                        if (int.TryParse(key, out int id))
                         {
-                            Values[id] = t;
+                            Values[id] = text;
                         }
                     }
                 }
@@ -319,18 +319,18 @@ namespace MusicSystem
                 // Splitting on both '\r' and '\n' and dropping empty entries handles both CRLF and
                 // LF data. It also means a blank line never reaches the parser.
                 var sp = s.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                string t;
-                string name;
+                string key;
+                string text;
                 foreach (var line in sp)
                 {
                     if (line.Contains("="))
                     {
-                        t = line.Substring(0, line.IndexOf("="));
-                        name = line.Substring(line.IndexOf("=") + 1) as string;
-                        name = name.Replace("#10#13", Environment.NewLine);
-                        if (int.TryParse(t, out int id))
+                        key = line.Substring(0, line.IndexOf("="));
+                        text = line.Substring(line.IndexOf("=") + 1);
+                        text = text.Replace("#10#13", Environment.NewLine);
+                        if (int.TryParse(key, out int id))
                         {
-                            Values[id] = name;
+                            Values[id] = text;
                         }
                     }
                 }
@@ -343,7 +343,6 @@ namespace MusicSystem
         /// </summary>
         public byte[] SaveToData()
         {
-            List<string> list = new List<string>();
             var s = "";
             foreach (var kv in Values)
             {
